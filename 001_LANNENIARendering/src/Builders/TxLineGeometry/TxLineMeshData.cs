@@ -1,0 +1,1 @@
+namespace LANNENIA.Rendering.Builders.TxLineGeometry;

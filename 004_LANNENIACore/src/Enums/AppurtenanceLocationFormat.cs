@@ -1,0 +1,7 @@
+namespace LANNENIA.Core.Enums;
+
+public enum AppurtenanceLocationFormat
+{
+    Polar,
+    Offset,
+}

@@ -1,0 +1,7 @@
+namespace LANNENIA.Core.Enums;
+
+public enum UnitSystem
+{
+    Imperial,
+    Metric,
+}

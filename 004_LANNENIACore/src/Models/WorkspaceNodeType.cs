@@ -1,0 +1,8 @@
+namespace LANNENIA.Core.Models;
+
+public enum WorkspaceNodeType
+{
+    Root,
+    Folder,
+    Group,
+}
