@@ -28,7 +28,7 @@ namespace LANNENIA.DataAccess.Repository
             {
                 new PanelGeometry
                 {
-                    Type = PanelType.Guyed,
+                    Type = PanelType.A,
                     NumberLegs = 3,
                     SubDivide = 0,
                     ElevationBottom = 0,

@@ -17,7 +17,7 @@ namespace LANNENIA.Common.Helpers
             ["P"] = MaterialType.Pipe, ["PIPE"] = MaterialType.Pipe, ["TUBE"] = MaterialType.Pipe, ["RHS"] = MaterialType.Pipe, ["RHSS"] = MaterialType.Pipe,
             ["T"] = MaterialType.Tee, ["TEE"] = MaterialType.Tee,
             ["WF"] = MaterialType.WideFlange, ["WIDEFLANGE"] = MaterialType.WideFlange,
-            ["HSS"] = MaterialType.HollowStructuralSection, ["HOLLOW"] = MaterialType.HollowStructuralSection,
+            ["HSS"] = MaterialType.Hollow, ["HOLLOW"] = MaterialType.Hollow,
             ["PL"] = MaterialType.Plate, ["PLATE"] = MaterialType.Plate, ["BPLATE"] = MaterialType.Plate,
             ["C"] = MaterialType.Channel, ["CH"] = MaterialType.Channel, ["CHANNEL"] = MaterialType.Channel,
         };
@@ -30,7 +30,7 @@ namespace LANNENIA.Common.Helpers
         {
             [MaterialType.SolidRound] = "SR", [MaterialType.Angle] = "L",
             [MaterialType.Pipe] = "RHS", [MaterialType.Tee] = "T",
-            [MaterialType.WideFlange] = "WF", [MaterialType.HollowStructuralSection] = "HSS",
+            [MaterialType.WideFlange] = "WF", [MaterialType.Hollow] = "HSS",
             [MaterialType.Plate] = "PL", [MaterialType.Channel] = "C",
         };
 

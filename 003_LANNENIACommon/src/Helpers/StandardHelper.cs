@@ -12,16 +12,16 @@ namespace LANNENIA.Common.Helpers
         private static readonly Dictionary<StandardType, string> StandardDisplayNames = new Dictionary<StandardType, string>
         {
             { StandardType.None, "No Standard Selected" },
-            { StandardType.TIA222G, "TIA-222-G" },
-            { StandardType.TIA222H, "TIA-222-H" },
-            { StandardType.TIA222I, "TIA-222-I" },
+            { StandardType.TIA_222_G, "TIA-222-G" },
+            { StandardType.TIA_222_H, "TIA-222-H" },
+            { StandardType.TIA_222_I, "TIA-222-I" },
             { StandardType.CSA_S37_01, "CSA-S37-01" },
             { StandardType.CSA_S37_13, "CSA-S37-13" },
             { StandardType.CSA_S37_18, "CSA-S37-18" },
             { StandardType.CSA_S37_24, "CSA-S37-24" },
-            { StandardType.CSA1170, "AS/NZS 1170.2 (Australia/NZ)" },
-            { StandardType.AS3995, "AS 3995 (Australia)" },
-            { StandardType.IS875, "IS 875 (India)" }
+            { StandardType.AS_NZS_1170_2, "AS/NZS 1170.2 (Australia/NZ)" },
+            { StandardType.AS_3995, "AS 3995 (Australia)" },
+            { StandardType.IS_875, "IS 875 (India)" }
         };
 
         public static string GetDisplayName(StandardType standard)
@@ -46,9 +46,9 @@ namespace LANNENIA.Common.Helpers
                 {
                     "USA Standards", new List<StandardType>
                     {
-                        StandardType.TIA222G,
-                        StandardType.TIA222H,
-                        StandardType.TIA222I
+                        StandardType.TIA_222_G,
+                        StandardType.TIA_222_H,
+                        StandardType.TIA_222_I
                     }
                 },
                 {
@@ -62,14 +62,14 @@ namespace LANNENIA.Common.Helpers
                 {
                     "Australian Standards", new List<StandardType>
                     {
-                        StandardType.CSA1170,
-                        StandardType.AS3995
+                        StandardType.AS_NZS_1170_2,
+                        StandardType.AS_3995
                     }
                 },
                 {
                     "Indian Standards", new List<StandardType>
                     {
-                        StandardType.IS875
+                        StandardType.IS_875
                     }
                 }
             };

@@ -5,20 +5,20 @@ namespace LANNENIA.Common.Helpers
     public static class TowerTypeHelper
     {
         /// <summary>
-        /// Monopole and PowerPole share the label "Tubular Pole", so the label alone cannot tell
+        /// Monopole and Monopole_Guyed share the label "Tubular Pole", so the label alone cannot tell
         /// them apart; unlisted kinds fall back to the enum name.
         /// </summary>
         public static string GetDisplayName(TowerType towerType)
         {
             switch (towerType)
             {
-                case TowerType.Guyed:
+                case TowerType.Lattice_Guyed:
                     return "Guyed Lattice";
-                case TowerType.SelfSupporting:
+                case TowerType.Lattice_SelfSupporting:
                     return "Self Supporting Lattice";
                 case TowerType.Monopole:
                     return "Tubular Pole";
-                case TowerType.PowerPole:
+                case TowerType.Monopole_Guyed:
                     return "Tubular Pole";
                 default:
                     return towerType.ToString();

@@ -6,6 +6,7 @@ namespace LANNENIA.Core.Enums;
 /// </summary>
 public enum MaterialType
 {
+    Error = 0,
     SolidRound = 1,
     Pipe = 2,
     Bar = 3,

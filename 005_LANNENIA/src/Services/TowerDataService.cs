@@ -14,7 +14,7 @@ namespace LANNENIA.Services
 			// GetSampleTower.
 			var project = new Project
 			{
-				Standard = StandardType.TIA222H,
+				Standard = StandardType.TIA_222_H,
 				Towers = new List<Tower> { GetSampleTower() }
 			};
 			return project;
@@ -29,7 +29,7 @@ namespace LANNENIA.Services
 					{
 						// All three panel entries are identical, each covering elevation 0 to 20
 						// with the same widths and height.
-						Type = Core.Models.PanelType.MainPanel,
+						Type = Core.Models.PanelType.A,
 						NumberLegs = 3,
 						SubDivide = 0,
 						ElevationBottom = 0f,
@@ -40,7 +40,7 @@ namespace LANNENIA.Services
 					},
 					new PanelGeometry
 					{
-						Type = Core.Models.PanelType.MainPanel,
+						Type = Core.Models.PanelType.A,
 						NumberLegs = 3,
 						SubDivide = 0,
 						ElevationBottom = 0f,
@@ -51,7 +51,7 @@ namespace LANNENIA.Services
 					},
 					new PanelGeometry
 					{
-						Type = Core.Models.PanelType.MainPanel,
+						Type = Core.Models.PanelType.A,
 						NumberLegs = 3,
 						SubDivide = 0,
 						ElevationBottom = 0f,

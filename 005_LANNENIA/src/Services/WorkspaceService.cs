@@ -36,7 +36,7 @@ namespace LANNENIA.Services
 		public WorkspaceService(string configPath = null)
 		{
 			// A null argument falls back to the application's workspace config path.
-			_configPath = configPath ?? RendererAppData.AppData.WorkspaceConfig;
+			_configPath = configPath ?? LANNENIA.Common.RendererAppData.AppData.WorkspaceConfig;
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace LANNENIA.Services
 			var root = new WorkspaceNode
 			{
 				Name = "LANNENIA Workspace",
-				Type = WorkspaceNodeType.RootFolder
+				Type = WorkspaceNodeType.Root
 			};
 
 			// Add default folder if default workspace folder exists
@@ -142,7 +142,7 @@ namespace LANNENIA.Services
 			var results = new List<ProjectFileInfo>();
 
 			// Only search custom folder nodes, not root folder or files
-			if (node.Type == WorkspaceNodeType.File || node.Type == WorkspaceNodeType.RootFolder)
+			if (node.Type == WorkspaceNodeType.Root)
 			{
 				return results;
 			}

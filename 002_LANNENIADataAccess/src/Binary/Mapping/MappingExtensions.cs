@@ -1034,14 +1034,14 @@ public static class MappingExtensions
             return PanelType.A;
 
         // The match trims and upper-cases first, so " x " and "X" both read as PanelType.X. The
-        // only two-letter code is "XS", which reads as PanelType.HX. Any code not listed falls
+        // only two-letter code is "XS", which reads as PanelType.XS. Any code not listed falls
         // back to PanelType.A instead of throwing.
         return typeString.Trim().ToUpper() switch
         {
             "A" => PanelType.A,
             "V" => PanelType.V,
             "X" => PanelType.X,
-            "XS" => PanelType.HX,
+            "XS" => PanelType.XS,
             "S" => PanelType.S,
             "Z" => PanelType.Z,
             "D" => PanelType.D,
