@@ -800,7 +800,7 @@ namespace LANNENIA.DataAccess.Binary
                 int result = LodRWNative.WriteMastGeometry(
                     panel.ElevationTop, panel.ElevationBottom,
                     panel.FaceWidthBottom, panel.FaceWidthTop, panel.PanelHeight,
-                    panel.Type.ToString().Substring(0, 1),
+                    panel.Type.ToString(),
                     panel.NumberLegs, panel.SubDivide, 0,
                     panel.Type.ToString().Substring(0, 1),
                     panel.FaceWidthBottom, panel.FaceWidthTop);
@@ -988,7 +988,7 @@ namespace LANNENIA.DataAccess.Binary
             {
                 int result = LodRWNative.WriteAntennaMount(
                     mount.Elevation, mount.Distance, mount.Azimuth, mount.OrientationHorizontal, mount.OrientationVertical,
-                    mount.OrientationRoll, mount.DAGroupID, mount.MountID, mount.MountID, mount.MountElementID,
+                    mount.OrientationRoll, mount.DAGroupID, mount.AntennaID, mount.MountID, mount.MountElementID,
                     mount.Ka, mount.Name ?? "");
 
                 if (result < 0)

@@ -137,7 +137,7 @@ public static class MappingExtensions
             PanelHeight = nativeStruct.ph,
             NumberLegs = nativeStruct.nleg,
             SubDivide = nativeStruct.sub,
-            Type = ParsePanelType(nativeStruct.ptype),
+            Type = ParsePanelType(string.IsNullOrEmpty(nativeStruct.pltype) ? nativeStruct.ptype : nativeStruct.pltype),
             CommentText = nativeStruct.comment.Text?.Trim(),
             IsCommentLine = nativeStruct.comment.IsCommentLine?.Trim()
         };
@@ -958,6 +958,7 @@ public static class MappingExtensions
             Diameter = nativeStruct.diam,
             Thickness = nativeStruct.thickness,
             Orientation = nativeStruct.orient,
+            DragFactor = nativeStruct.dragfact,
             CommentText = nativeStruct.comment.Text?.Trim(),
             IsCommentLine = nativeStruct.comment.IsCommentLine?.Trim()
         };
