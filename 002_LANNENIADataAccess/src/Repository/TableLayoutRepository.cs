@@ -61,6 +61,7 @@ public class TableLayoutRepository
         // Standard-only
         candidate =
             variants.FirstOrDefault(t =>
+                t.Standards.Any() &&
                 MatchesStandard(t, standard) &&
                 !t.TowerTypes.Any());
 
@@ -70,6 +71,7 @@ public class TableLayoutRepository
         // Tower-only
         candidate =
             variants.FirstOrDefault(t =>
+                t.TowerTypes.Any() &&
                 MatchesTowerType(t, towerType) &&
                 !t.Standards.Any());
 

@@ -137,7 +137,7 @@ namespace LANNENIA.DataAccess.SQLite
                         {
                             return new ProjectMetadata
                             {
-                                Title = reader.GetString(0),
+                                Title = reader.IsDBNull(0) ? null : reader.GetString(0),
                                 Standard = GetStandardDisplayName(reader.GetInt32(1)),
                                 LastModified = DateTime.Parse(reader.GetString(2)),
                                 TowerCount = reader.GetInt32(3),
@@ -404,7 +404,8 @@ namespace LANNENIA.DataAccess.SQLite
                             WebThickness = reader.GetFloat(4),
                             FlangeThickness = reader.GetFloat(5),
                             CornerRadius = reader.GetFloat(6),
-                            MaterialTypeCode = reader.IsDBNull(7) ? null : reader.GetString(7)
+                            MaterialTypeCode = reader.IsDBNull(7) ? null : reader.GetString(7),
+                            MaterialType = reader.IsDBNull(7) ? default : MaterialTypeMapper.FromCode(reader.GetString(7))
                         });
                     }
                 }

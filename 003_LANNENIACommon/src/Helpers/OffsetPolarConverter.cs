@@ -83,7 +83,7 @@ namespace LANNENIA.Common.Helpers
             var faceN = new NE[]
             {
                 new(11,  1,  0), new(14,  0,  1), new(21, -1,  0), new(22,  0,  1),
-                new(32,  0,  1), new(33, -1,  0), new(43,  1,  0), new(44,  0, -1)
+                new(32,  0, -1), new(33, -1,  0), new(43,  1,  0), new(44,  0, -1)
             };
             // Keys must stay in ascending order. LookupNE takes the last entry whose key is not
             // greater than the searched key. A key that is not in the table therefore resolves to
