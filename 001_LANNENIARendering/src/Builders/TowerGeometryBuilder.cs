@@ -1,6 +1,7 @@
 using LANNENIA.Core.Enums;
 using LANNENIA.Core.Extensions;
 using LANNENIA.Core.Models;
+using Material = LANNENIA.Core.Models.Material;
 using LANNENIA.Rendering.Common;
 using System;
 using System.Collections.Generic;
@@ -62,10 +63,10 @@ namespace LANNENIA.Rendering.Builders
             bool isEven = panelIndex % 2 == 0;
             return type switch
             {
-                PanelType.LeftAlternatingVPanel => isEven ? PanelType.LeftSinglediagonalPanel
-                                                           : PanelType.RightSinglediagonalPanel,
-                PanelType.RightAlternatingVPanel => isEven ? PanelType.RightSinglediagonalPanel
-                                                           : PanelType.LeftSinglediagonalPanel,
+                PanelType.D => isEven ? PanelType.Z
+                                                           : PanelType.S,
+                PanelType.C => isEven ? PanelType.S
+                                                           : PanelType.Z,
                 _ => type
             };
         }
@@ -243,7 +244,7 @@ namespace LANNENIA.Rendering.Builders
             // Heel offset only applies to 3-leg towers with angle sections
             if (numLegs != 3 || material == null ) return new Vector3D(0, 0, 0);
             // Returns a zero offset unless the tower has 3 legs and an angle-section leg material.
-            if (material.MaterialType != MaterialType.AngleSection) return new Vector3D(0, 0, 0);
+            if (material.MaterialType != MaterialType.Angle) return new Vector3D(0, 0, 0);
 
             // Get angle dimensions in model units (meters)
             double flangeWidth = UnitConverter.ToModelUnits(material.Width, units);
@@ -281,7 +282,7 @@ namespace LANNENIA.Rendering.Builders
             // returns zero. material is dereferenced further down without a null check, so callers
             // must pass a bracing material.
             if (numLegs != 3 || legmaterial == null) return new Vector3D(0, 0, 0);
-            if (legmaterial.MaterialType != MaterialType.AngleSection) return new Vector3D(0, 0, 0);
+            if (legmaterial.MaterialType != MaterialType.Angle) return new Vector3D(0, 0, 0);
 
             // Get angle dimensions in model units
             double flangeWidth = UnitConverter.ToModelUnits(legmaterial.Width, units);
@@ -479,7 +480,7 @@ namespace LANNENIA.Rendering.Builders
                 bracing.Diagonals.AddRange(faceMembers);
 
                 // Add subdivision members if needed
-                if (subDivide > 0 && (type == PanelType.XPanel || type == PanelType.sixLPanel || type == PanelType.LeftSingleVPanel || type == PanelType.RightSingleVPanel))
+                if (subDivide > 0 && (type == PanelType.X || type == PanelType.XS || type == PanelType.A || type == PanelType.V))
                 {
                     // A missing sub-diagonal material falls back to the diagonal material. A
                     // missing sub-horizontal material only skips the ties.
@@ -502,33 +503,33 @@ namespace LANNENIA.Rendering.Builders
             // Panel types not listed here add no diagonals to the face.
             switch (type)
             {
-                case PanelType.LeftSingleVPanel:
+                case PanelType.A:
                     // V apex at TOP, legs at BOTTOM-LEFT and BOTTOM-RIGHT
                     Point3D apex = MidPoint(tl, tr);
                     members.Add(CreateDiagonal(apex, bl, faceIndex, material));
                     members.Add(CreateDiagonal(apex, br, faceIndex, material));
                     break;
 
-                case PanelType.RightSingleVPanel:
+                case PanelType.V:
                     // V apex at BOTTOM, legs at TOP-LEFT and TOP-RIGHT
                     Point3D apex2 = MidPoint(bl, br);
                     members.Add(CreateDiagonal(apex2, tl, faceIndex, material));
                     members.Add(CreateDiagonal(apex2, tr, faceIndex, material));
                     break;
 
-                case PanelType.XPanel:
-                case PanelType.sixLPanel:
+                case PanelType.X:
+                case PanelType.XS:
                     // X crossed diagonals - always draw both simultaneously
                     members.Add(CreateDiagonal(bl, tr, faceIndex, material));
                     members.Add(CreateDiagonal(br, tl, faceIndex, material));
                     break;
 
-                case PanelType.LeftSinglediagonalPanel:
+                case PanelType.Z:
                     // Single diagonal from bottom-left to top-right
                     members.Add(CreateDiagonal(bl, tr, faceIndex, material));
                     break;
 
-                case PanelType.RightSinglediagonalPanel:
+                case PanelType.S:
                     // Single diagonal from bottom-right to top-left
                     members.Add(CreateDiagonal(br, tl, faceIndex, material));
                     break;
@@ -546,7 +547,7 @@ namespace LANNENIA.Rendering.Builders
             Material subHorzMaterial)
         {
             // XPanel and sixLPanel subdivisions are built differently
-            if (type == PanelType.XPanel || type == PanelType.sixLPanel)
+            if (type == PanelType.X || type == PanelType.XS)
             {
                 return GenerateXPanelSubDivision(bl, br, tl, tr, faceIndex,
                     subDivide, subDiagMaterial, subHorzMaterial);
@@ -571,7 +572,7 @@ namespace LANNENIA.Rendering.Builders
             // A subDivide below 1 yields no members.
             if (subDivide < 1) return result;
 
-            bool isVPanel = (type == PanelType.LeftSingleVPanel);   // LeftSingleVPanel: apex TOP;    otherwise: apex BOTTOM
+            bool isVPanel = (type == PanelType.A);   // A: apex TOP;    otherwise: apex BOTTOM
 
             // ── 1. Determine VAPEX and base edge ──────────────────────────
             // apex TOP    → vapex = MidPoint(tl, tr)   base = (bl, br)

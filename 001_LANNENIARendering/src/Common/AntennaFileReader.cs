@@ -184,7 +184,7 @@ namespace LANNENIA.Rendering.Common
                     };
 
                     // Convert units
-                    if (units == UnitSystem.US_Customary)
+                    if (units == UnitSystem.Imperial)
                     {
                         // Convert from inches to feet
                         element.Elevation *= IN_TO_FT;

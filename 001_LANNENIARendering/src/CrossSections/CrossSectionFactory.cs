@@ -24,7 +24,7 @@ namespace LANNENIA.Rendering.CrossSections
         {
             // A null member throws NullReferenceException here, before the material check below.
             Material material = member.Material;
-            MaterialType type = MaterialType.Round;
+            MaterialType type = MaterialType.SolidRound;
 
             if (material == null)
                 throw new ArgumentNullException(nameof(material));
@@ -37,7 +37,7 @@ namespace LANNENIA.Rendering.CrossSections
             int nlegs = material.NumberOfElements;
             switch (type)
             {
-                case MaterialType.Round:
+                case MaterialType.SolidRound:
                     return CreateRoundOrEllipticalProfile(material, units, nlegs);  
 
                 case MaterialType.Pipe:
@@ -56,7 +56,7 @@ namespace LANNENIA.Rendering.CrossSections
                 case MaterialType.Tee:
                     return new TeeProfile(material, units, nlegs);
 
-                case MaterialType.HSSRectangular:
+                case MaterialType.Hollow:
                     return new HSSProfile(material, units, nlegs);
 
                 case MaterialType.Plate:

@@ -13,51 +13,6 @@ using WpfPoint3D = System.Windows.Media.Media3D.Point3D;
 namespace LANNENIA.Rendering.CrossSections
 {
     /// <summary>
-    /// Base interface for all cross-section profile types that can generate 3D geometry.
-    /// All measurements are stored in the material's native units (matching XML).
-    /// Conversion to model units happens during 3D mesh generation.
-    /// </summary>
-    public interface ICrossSectionProfile
-    {
-        /// <summary>
-        /// Gets the material this profile is based on.
-        /// </summary>
-        Material Material { get; }
-
-        /// <summary>
-        /// Gets the number of structural elements (1 for single, 2 for doubled sections).
-        /// </summary>
-        int NumberOfElements { get; }
-
-        /// <summary>
-        /// Gets the unit system used in this profile.
-        /// </summary>
-        UnitSystem Units { get; }
-
-        /// <summary>
-        /// Gets the outline vertices of the cross-section in 2D (X, Y local coordinates).
-        /// Units match the material's native units.
-        /// </summary>
-        Point2D[] GetOutlineVertices();
-
-        /// <summary>
-        /// Gets the centroid of the cross-section.
-        /// </summary>
-        Point2D GetCentroid();
-
-        /// <summary>
-        /// Gets the bounding box dimensions (width, height).
-        /// </summary>
-        (double Width, double Height) GetBoundingBox();
-
-        /// <summary>
-        /// Calculates the section properties based on the material dimensions.
-        /// Uses material's native units.
-        /// </summary>
-        SectionProperties CalculateSectionProperties();
-    }
-
-    /// <summary>
     /// Abstract base class for all cross-section profile types.
     /// Provides shared functionality and enables TypeToVisualMapping lookups.
     /// </summary>

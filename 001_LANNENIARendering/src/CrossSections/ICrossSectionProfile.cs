@@ -20,6 +20,11 @@ public interface ICrossSectionProfile
     int NumberOfElements { get; }
 
     /// <summary>
+    /// Gets the unit system used in this profile.
+    /// </summary>
+    LANNENIA.Core.Enums.UnitSystem Units { get; }
+
+    /// <summary>
     /// Gets the outline vertices of the cross-section in 2D plane (local coordinates).
     /// These vertices are used to create the outer surface of the 3D mesh.
     /// </summary>
@@ -42,7 +47,7 @@ public interface ICrossSectionProfile
     /// Gets the bounding box dimensions of the cross-section.
     /// </summary>
     /// <returns>Width (X) and height (Y) of the bounding box.</returns>
-    (double width, double height) GetBoundingBox();
+    (double Width, double Height) GetBoundingBox();
 
     /// <summary>
     /// Calculates the section properties of this cross-section.

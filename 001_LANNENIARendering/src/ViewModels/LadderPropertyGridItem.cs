@@ -5,7 +5,6 @@ using LANNENIA.Core.Models;
 using LANNENIA.Core.Enums;
 using LANNENIA.Rendering.Builders;
 using System.ComponentModel;
-using LANNENIA.Core.Constants;
 
 namespace LANNENIA.Rendering.ViewModels
 {

@@ -572,25 +572,17 @@ namespace LANNENIA.Rendering.ViewModels
 
             switch (material.MaterialType)
             {
-                case MaterialType.CNC_Bar:
+                case MaterialType.Bar:
                     // A bar with height 0 falls back to its width, so height 0 and width 20 give
                     // "X 20".
                     return $"{noehidden}{material.MaterialTypeCode} {(material.Height == 0 ? material.Width : material.Height)}";
-                case MaterialType.CNC_Sheet:
+                case MaterialType.Plate:
                     return $"{noehidden}{material.MaterialTypeCode} {material.Height}x{material.Width}x{thickness}";
-                case MaterialType.CNC_Block:
-                    return $"{noehidden}{material.MaterialTypeCode} {material.Height}x{material.Width}x{thickness}";
-                case MaterialType.CNC_Beam:
+                case MaterialType.WideFlange:
                     return $"{noehidden}{material.MaterialTypeCode} {material.Height}x{material.Width}x{material.WebThickness}x{material.FlangeThickness}";
-                case MaterialType.CNC_Pipe:
+                case MaterialType.Pipe:
                     // A pipe with width 0 shows the thickness in that place instead.
                     return $"{noehidden}{material.MaterialTypeCode} {material.Height}x{(material.Width == 0 ? thickness : material.Width)}";
-                case MaterialType.FoldedSheetPanel:
-                    return $"{noehidden}{material.MaterialTypeCode} {material.Width}x{material.Height}x{thickness}";
-                case MaterialType.ComplexPanel:
-                    return $"{noehidden}{material.MaterialTypeCode} {material.Width}x{material.Height}x{thickness}";
-                case MaterialType.Beam:
-                    return $"{noehidden}{material.MaterialTypeCode} {material.Width}x{material.Height}";
                 default:
                     // Types without a size format show the ID so the tooltip is never just the
                     // type code.

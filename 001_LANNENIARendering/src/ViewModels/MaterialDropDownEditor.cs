@@ -253,14 +253,10 @@ namespace LANNENIA.Rendering.ViewModels
             // and flange thickness, so it does not use the merged value above.
             return material.MaterialType switch
             {
-                MaterialType.RoundBar => $"{material.MaterialTypeCode} Ø{material.Width}",
-                MaterialType.RectangularBar => $"{material.MaterialTypeCode} {material.Width}×{material.Height}×{thickness}",
+                MaterialType.SolidRound => $"{material.MaterialTypeCode} Ø{material.Width}",
+                MaterialType.Bar => $"{material.MaterialTypeCode} {material.Width}×{material.Height}×{thickness}",
                 MaterialType.Angle => $"{material.MaterialTypeCode} Ø{material.Width}×{thickness}",
-                MaterialType.ChannelMC => $"{material.MaterialTypeCode} {material.Width}×{material.Height}×{material.WebThickness}×{material.FlangeThickness}",
-                MaterialType.PipeSplit => $"{material.MaterialTypeCode} {material.Height}×{material.Width}",
-                MaterialType.TrapzoidalTube_Open => $"{material.MaterialTypeCode} {material.Width}×{material.Height}",
-                MaterialType.IBeam_Closedd => $"{material.MaterialTypeCode} {material.Width}×{material.Height}×{thickness}",
-                MaterialType.Square => $"{material.MaterialTypeCode} {material.Width}×{material.Height}",
+                MaterialType.Channel => $"{material.MaterialTypeCode} {material.Width}×{material.Height}×{material.WebThickness}×{material.FlangeThickness}",
                 _ => $"{material.MaterialTypeCode} ID:{material.ID}"
             };
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using LANNENIA.Core.Constants;
 using LANNENIA.Core.Enums;
 using LANNENIA.Core.Models;
 using LANNENIA.Rendering.Builders;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LANNENIA.Core.Models;
 using LANNENIA.Core.Enums;
-using LANNENIA.Core.Constants;
 using System.ComponentModel;
 
 namespace LANNENIA.Rendering.ViewModels

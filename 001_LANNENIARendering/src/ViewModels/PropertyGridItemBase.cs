@@ -33,7 +33,7 @@ namespace LANNENIA.Rendering.ViewModels
             _units = units;
             // Every value other than English, including any enum value added later, takes metric
             // labels.
-            if (_units == UnitSystem.English)
+            if (_units == UnitSystem.Imperial)
             {
                 smallunit = "in";
                 largeunit = "ft";

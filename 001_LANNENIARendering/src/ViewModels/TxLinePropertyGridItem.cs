@@ -340,7 +340,7 @@ namespace LANNENIA.Rendering.ViewModels
                 // The model stores the type as a string. Any value that does not parse as a
                 // MicrowaveAntennaType is shown as Standard. Enum.TryParse also accepts numeric
                 // strings.
-                return Enum.TryParse<MicrowaveAntennaType>(_antenna.Type, out var type) ? type : MicrowaveAntennaType.Standard;
+                return Enum.TryParse<MicrowaveAntennaType>(_antenna.Type, out var type) ? type : MicrowaveAntennaType.STD;
             }
             set
             {
@@ -911,12 +911,12 @@ namespace LANNENIA.Rendering.ViewModels
             return _material.MaterialType switch
             {
                 MaterialType.Pipe  => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height}",
-                MaterialType.SolidRod  => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height} x {_thickness}",
+                MaterialType.SolidRound  => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height} x {_thickness}",
                 MaterialType.Tee  => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height} x {_thickness}",
                 MaterialType.WideFlange => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height} x {WebThickness} x {FlangeThickness}",
                 MaterialType.Channel => $"{NumberOfElements} {MaterialTypeCode} {Height} x {Width}",
-                MaterialType.HSS => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height}",
-                MaterialType.RectangularRod => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height} x {_thickness}",
+                MaterialType.Hollow => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height}",
+                MaterialType.Bar => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height} x {_thickness}",
                 MaterialType.Plate  => $"{NumberOfElements} {MaterialTypeCode} {Width} x {Height}",
                 _ => base.ToString()
             };

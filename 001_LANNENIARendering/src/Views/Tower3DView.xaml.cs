@@ -43,7 +43,7 @@ namespace LANNENIA.Rendering.Views
 
         public static readonly DependencyProperty UnitsProperty =
             DependencyProperty.Register(nameof(Units), typeof(UnitSystem), typeof(Tower3DView),
-                new PropertyMetadata(UnitSystem.English, OnUnitsChanged));
+                new PropertyMetadata(UnitSystem.Imperial, OnUnitsChanged));
 
         public Tower? Tower
         {
@@ -918,7 +918,7 @@ namespace LANNENIA.Rendering.Views
                         copyCount: dialog.CopyCount,
                         azimuthIncrement: dialog.AzimuthIncrement,
                         keepOffset: dialog.KeepOffset,
-                        autoRotate: dialog.AutoRotateOrientation,
+                        autoRotateOrientation: dialog.AutoRotateOrientation,
                         orientationIncrement: dialog.OrientationIncrement);
 
                     // AddToTower returns the count actually added, which may differ from the
@@ -1576,9 +1576,9 @@ namespace LANNENIA.Rendering.Views
                 string? unitSuffix = null;
 
                 if (e.Description.Contains("ft/m"))
-                    unitSuffix = Units == UnitSystem.English ? "ft" : "m";
+                    unitSuffix = Units == UnitSystem.Imperial ? "ft" : "m";
                 else if (e.Description.Contains("in/mm"))
-                    unitSuffix = Units == UnitSystem.English ? "in" : "mm";
+                    unitSuffix = Units == UnitSystem.Imperial ? "in" : "mm";
                 else if (e.Description.Contains("degrees"))
                     unitSuffix = "deg.";
 

@@ -291,7 +291,7 @@ namespace LANNENIA.Rendering.Builders.Antenna
             // Calculate total rotation relative to vertical axis (Z) of mount/antenna
             // Formula: φ_total = φ_group (group application roll) + φ_element (element orientation)
             // The group application rotates components around the structural vertical axis
-            var totalRotation = groupOrientationRoll;
+            double totalRotation = groupOrientationRoll;
 
             // Horizontal pane case: when element is horizontal, the horizontal orientation must be added
             if (element.VerticalOrientation == 90 || element.VerticalOrientation == -90)

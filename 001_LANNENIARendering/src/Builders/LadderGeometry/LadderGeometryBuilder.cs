@@ -59,7 +59,7 @@ namespace LANNENIA.Rendering.Builders.LadderGeometry
             // degrees; for example 30 becomes -150.
             var azimuthBottom = ladder.DistanceBottom < 0 ? ladder.AzimuthBottom - 180 : ladder.AzimuthBottom;
 
-            var distanceTop = ladder.DistanceTop;
+            double distanceTop = ladder.DistanceTop;
             var azimuthTop = ladder.AzimuthTop;
 
             // Calculate bottom and top positions

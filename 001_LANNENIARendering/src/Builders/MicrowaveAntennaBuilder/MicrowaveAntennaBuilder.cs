@@ -164,7 +164,7 @@ namespace LANNENIA.Rendering.Builders.MicrowaveAntennaBuilder
             // diameter is already passed in the correct unit system
             
             double unitFactor, offset, divisor;
-            if (Units == UnitSystem.English)
+            if (Units == UnitSystem.Imperial)
             {
                 // English: 1 foot + (diameter_ft - 2) * 0.25
                 unitFactor = 1.0;

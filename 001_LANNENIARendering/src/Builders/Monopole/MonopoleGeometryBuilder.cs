@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Media.Media3D;
 using LANNENIA.Core.Extensions;
 using LANNENIA.Core.Models;
+using Material = LANNENIA.Core.Models.Material;
 using LANNENIA.Rendering.Common;
 
 namespace LANNENIA.Rendering.Builders.Monopole

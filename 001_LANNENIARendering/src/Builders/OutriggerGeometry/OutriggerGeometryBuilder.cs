@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Media.Media3D;
 using LANNENIA.Core.Enums;
 using LANNENIA.Core.Models;
+using Material = LANNENIA.Core.Models.Material;
 using LANNENIA.Rendering.Builders.DiscreteAppurtenance;
 using LANNENIA.Rendering.Common;
 

@@ -114,7 +114,7 @@ public class GuyCablePlanBuilder
             var outriggerShapes = projector.ProjectMembers(
                 member.Members,
                 outriggerColor,
-                highlight: true);
+                isHighlighted: true);
 
             shapes.AddRange(outriggerShapes);
         }

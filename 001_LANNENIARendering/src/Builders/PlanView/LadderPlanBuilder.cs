@@ -32,7 +32,7 @@ public class LadderPlanBuilder
         foreach (var rail in meshData.Rails)
         {
             // Rails are always navy; the ladderColor argument is not applied.
-            var shape = _projector.ProjectMemberAtElevation(rail, isTopElevation, ladder, Colors.Navy, isRail: true);
+            var shape = _projector.ProjectMemberAtElevation(rail, isTopElevation, ladder, Colors.Navy, isVertical: true);
             if (shape != null) shapes.Add(shape);
         }
 
@@ -46,13 +46,13 @@ public class LadderPlanBuilder
                 // Body rung
                 rungToRender = meshData.Rungs[^1];
             }
-            var shape = _projector.ProjectMemberAtElevation(rungToRender, isTopElevation, ladder, Colors.Navy, isRail: false);
+            var shape = _projector.ProjectMemberAtElevation(rungToRender, isTopElevation, ladder, Colors.Navy, isVertical: false);
             if (shape != null) shapes.Add(shape);
         }
 
         foreach (var rail in meshData.SafetyRails)
         {
-            var shape = _projector.ProjectMemberAtElevation(rail, isTopElevation, ladder, Colors.Navy, isRail: true);
+            var shape = _projector.ProjectMemberAtElevation(rail, isTopElevation, ladder, Colors.Navy, isVertical: true);
             if (shape != null) shapes.Add(shape);
         }
 

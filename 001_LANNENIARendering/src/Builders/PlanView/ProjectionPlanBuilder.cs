@@ -6,7 +6,6 @@ using LANNENIA.Core.Models;
 using LANNENIA.Rendering.Builders.DiscreteAppurtenance;
 using LANNENIA.Rendering.PlanView.Helpers;
 using LANNENIA.Rendering.PlanView.Shapes;
-using LANNENIA.Rendering.Render3D;
 
 namespace LANNENIA.Rendering.Builders.PlanView;
 
@@ -39,21 +38,21 @@ public class ProjectionPlanBuilder
             m.SourceObject is DiscreteApp app && selectedApps.Contains(app));
 
         // The color passed in is not used; all projections draw in Navy.
-        return _projector.ProjectMembers(filteredMembers, Colors.Navy, annotate: true);
+        return _projector.ProjectMembers(filteredMembers, Colors.Navy);
     }
 
     /// <summary>
     /// Project Antenna members with annotations.
     /// </summary>
     public List<IPlanViewShape> BuildAntenna(DiscreteAppMeshData meshData,
-        Antenna antenna, Color color)
+        Core.Models.Antenna antenna, Color color)
     {
         if (meshData == null || antenna == null)
             return new List<IPlanViewShape>();
 
         // Members are matched to the antenna by reference.
         var members = meshData.Members.Where(m => m.SourceObject == antenna);
-        return _projector.ProjectMembers(members, Colors.Navy, annotate: true);
+        return _projector.ProjectMembers(members, Colors.Navy);
     }
 
     /// <summary>
@@ -68,6 +67,6 @@ public class ProjectionPlanBuilder
         // Mount members are matched by reference, so a mount equal in value but a different object
         // gets no shapes.
         var members = meshData.Members.Where(m => m.SourceObject == mount);
-        return _projector.ProjectMembers(members, Colors.Navy, annotate: true);
+        return _projector.ProjectMembers(members, Colors.Navy);
     }
 }

@@ -3,7 +3,6 @@ using LANNENIA.Core.Models;
 using LANNENIA.Rendering.Builders.TxLineGeometry;
 using LANNENIA.Rendering.PlanView.Helpers;
 using LANNENIA.Rendering.PlanView.Shapes;
-using LANNENIA.Rendering.Render3D;
 using System.Collections.Generic;
 using System.Windows.Media;
 
@@ -41,7 +40,7 @@ public class TxLinePlanBuilder
             // comes back null and is skipped.
             var shape = _projector.ProjectMemberAtElevation(member,
                 isTopElevation, txLine, Colors.Navy,
-                annotate: true, isTxLine: true);
+                isVertical: true);
             if (shape != null)
                 shapes.Add(shape);
         }

@@ -471,7 +471,7 @@ public class TxLineGeometryBuilder
     {
         return new Core.Models.Material
         {
-            MaterialType = txLineType.Shape == 0 ? MaterialType.Tube : MaterialType.Angle,
+            MaterialType = txLineType.Shape == 0 ? MaterialType.SolidRound : MaterialType.Angle,
             MaterialTypeCode = txLineType.Shape == 0 ? "SR" : "PL",
             Width = txLineType.DH == 0 ? txLineType.DV : txLineType.DH,
             Height = txLineType.DV == 0 ? txLineType.DH : txLineType.DV

@@ -4,6 +4,7 @@ using HelixToolkit.Geometry;
 using System.Numerics;
 using LANNENIA.Core.Enums;
 using LANNENIA.Core.Models;
+using Material = LANNENIA.Core.Models.Material;
 
 namespace LANNENIA.Rendering.CrossSections.Profiles;
 

@@ -1,6 +1,7 @@
 using System.Windows.Media.Media3D;
 using LANNENIA.Core.Enums;
 using LANNENIA.Core.Models;
+using Material = LANNENIA.Core.Models.Material;
 
 namespace LANNENIA.Rendering.CrossSections.Profiles;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using LANNENIA.Core.Data.Service;
 using LANNENIA.Core.Enums;
 using LANNENIA.Core.Models;
 using LANNENIA.Rendering.Builders;

@@ -25,7 +25,7 @@ public static class ProfileToGeometryConverter
         // the square fallback.
         try
         {
-            CrossSectionBase crossSection = CrossSectionFactory.Create(member, units, 1);
+            var crossSection = CrossSectionFactory.Create(member, units, 1);
             Point2D[] vertices = crossSection.GetOutlineVertices();
             return ConvertToPathGeometry(vertices);
         }
@@ -46,7 +46,7 @@ public static class ProfileToGeometryConverter
     {
         try
         {
-            CrossSectionBase crossSection = CrossSectionFactory.Create(member, units, 1);
+            var crossSection = CrossSectionFactory.Create(member, units, 1);
             Point2D[] vertices = crossSection.GetRotatedVertices(rotationDegrees);
             return ConvertToPathGeometry(vertices);
         }
