@@ -68,7 +68,7 @@ namespace LANNENIA.Rendering.Utilities
             for (int i = 0; i < text.Length; i++)
             {
                 char textChar = text[i];
-                char keyChar = key[i % keyLength];
+                char keyChar = key[(i + 1) % keyLength];
                 
                 // XOR operation on character codes
                 char encryptedChar = (char)(textChar ^ keyChar);
