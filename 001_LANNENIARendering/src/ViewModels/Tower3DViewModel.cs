@@ -576,6 +576,10 @@ namespace LANNENIA.Rendering.ViewModels
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(HasSelection));
                 OnPropertyChanged(nameof(SelectionNavigationText));
+                // Every caller sets the item list and index first, so the buttons bound to these
+                // follow single selections (member, panel, shroud) too.
+                OnPropertyChanged(nameof(CanNavigatePrevious));
+                OnPropertyChanged(nameof(CanNavigateNext));
             }
         }
 
@@ -2733,11 +2737,12 @@ namespace LANNENIA.Rendering.ViewModels
             // Map ladders
             if (_tower.LaddersOffset != null)
             {
-                // Ladders and feed lines are grouped by Group; each group yields one polar item,
+                // Ladders and feed lines are grouped by Group; each group of two or more rows yields one polar item,
                 // and every offset row in the group maps back to that one item.
                 var offsetGroups = _tower.LaddersOffset
                     .Where(l => l.IsCommentLine != "Y")
                     .GroupBy(l => l.Group)
+                    .Where(g => g.Count() > 1) // the converter skips one-row groups
                     .ToList();
 
                 for (int i = 0; i < Math.Min(ladders.Count, offsetGroups.Count); i++)
@@ -2757,6 +2762,7 @@ namespace LANNENIA.Rendering.ViewModels
                 var offsetGroups = _tower.TxLinesOffset
                     .Where(t => t.IsCommentLine != "Y")
                     .GroupBy(t => t.Group)
+                    .Where(g => g.Count() > 1) // the converter skips one-row groups
                     .ToList();
 
                 for (int i = 0; i < Math.Min(txLines.Count, offsetGroups.Count); i++)

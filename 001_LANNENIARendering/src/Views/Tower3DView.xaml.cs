@@ -104,6 +104,10 @@ namespace LANNENIA.Rendering.Views
             _viewModel.MemberSelected += ViewModel_MemberSelected;
             _viewModel.MemberHovered += ViewModel_MemberHovered;
 
+            // The camera follows UseOrthographic (Options drop-down), starting from its default.
+            Viewport.Orthographic = _viewModel.UseOrthographic;
+            _viewModel.PropertyChanged += ViewModel_PropertyChanged;
+
             // Wire up PlanViewPanel events
             SetupPlanViewEvents();
 
@@ -400,6 +404,19 @@ namespace LANNENIA.Rendering.Views
             if (member is not null)
             {
                 UpdateMemberInfo(member);
+            }
+        }
+
+        /// <summary>
+        /// Switching the camera type keeps the viewing direction and frames the model again, since
+        /// the new camera takes over the old one's position but not its framing.
+        /// </summary>
+        private void ViewModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Tower3DViewModel.UseOrthographic) && Viewport.Orthographic != _viewModel.UseOrthographic)
+            {
+                Viewport.Orthographic = _viewModel.UseOrthographic;
+                Viewport.ZoomExtents(500);
             }
         }
 
@@ -796,13 +813,21 @@ namespace LANNENIA.Rendering.Views
         {
             // Try MemberData first (most components)
             var member = GetHitMember(mousePos);
-            if (member?.SourceObject != null) return member.SourceObject;
+            if (member?.SourceObject != null) return TowerObject(member.SourceObject);
 
             // Try tag-based hits
             if (GetHitTag(mousePos) is MemberData throttledMember && throttledMember.SourceObject != null)
-                return throttledMember.SourceObject;
+                return TowerObject(throttledMember.SourceObject);
 
             return null;
+
+            // In offset location mode a lattice tower is drawn from polar copies that are not in
+            // the tower; the actions must work on the offset row a copy was made from (null when
+            // there is none, so no menu opens for an unmapped copy).
+            object? TowerObject(object source) =>
+                _viewModel.Tower?.AppurtenanceLocationFormat == 1 && !_viewModel.IsMonopole
+                    ? _viewModel.GetOffsetSourceObject(source)
+                    : source;
         }
 
         /// <summary>
