@@ -13,7 +13,7 @@ using LANNENIA.Rendering.Builders.MicrowaveAntennaBuilder;
 using LANNENIA.Rendering.Builders.Monopole;
 using LANNENIA.Rendering.Builders.ShroudGeometry;
 using LANNENIA.Rendering.Builders.TxLineGeometry;
-using LANNENIA.Rendering.CrossSections;
+using LANNENIA.Rendering.ViewModels;
 
 namespace LANNENIA.Rendering.Export
 {
@@ -200,21 +200,15 @@ namespace LANNENIA.Rendering.Export
             }
 
             /// <summary>
-            /// Same extrusion as Tower3DViewModel.CreateMemberModel in solid mode; null where the
-            /// view falls back to a default tube.
+            /// The 3D view's extrusion in solid mode; null where the view falls back to a default
+            /// tube.
             /// </summary>
             private static MeshGeometry3D? CreateMemberMesh(MemberData member, UnitSystem units)
             {
                 if (member.Material == null) return null;
                 try
                 {
-                    var profile = CrossSectionFactory.Create(member, units, 1);
-                    double facingAzimuth = member.MemberType == MemberType.Leg
-                                           && member.NumberOfLegs == 3
-                                           && member.Material.MaterialType == MaterialType.Angle
-                        ? member.FacingAzimuth
-                        : double.NaN;
-                    return profile.CreateExtrudedMesh(member.StartPoint, member.EndPoint, member.Rotation, facingAzimuth);
+                    return Tower3DViewModel.CreateProfileMesh(member, units);
                 }
                 catch (Exception)
                 {

@@ -2321,21 +2321,7 @@ namespace LANNENIA.Rendering.ViewModels
             {
                 try
                 {
-                    var memberProfile =
-                        CrossSections.CrossSectionFactory.Create(member, Units, 1);
-
-                    // Legs of three-legged towers are oriented by their facing azimuth
-                    double facingAzimuth = member.MemberType == MemberType.Leg
-                                           && member.NumberOfLegs == 3
-                                           && member.Material.MaterialType == MaterialType.Angle
-                        ? member.FacingAzimuth
-                        : double.NaN;
-
-                    memberMesh = memberProfile.CreateExtrudedMesh(
-                        member.StartPoint,
-                        member.EndPoint,
-                        member.Rotation,
-                        facingAzimuth);
+                    memberMesh = CreateProfileMesh(member, Units);
 
                     // Extruded meshes without normals get flat-shaded normals here.
                     if (memberMesh != null && memberMesh.Normals.Count == 0)
@@ -2449,6 +2435,29 @@ namespace LANNENIA.Rendering.ViewModels
             mesh.Positions = newPositions;
             mesh.Normals = newNormals;
             mesh.TriangleIndices = newIndices;
+        }
+
+        /// <summary>
+        /// Extrudes a member's cross-section profile between its end points; the 3D view and the
+        /// DXF export share it. Throws where the profile cannot be built.
+        /// </summary>
+        internal static System.Windows.Media.Media3D.MeshGeometry3D CreateProfileMesh(MemberData member, UnitSystem units)
+        {
+            var memberProfile =
+                CrossSections.CrossSectionFactory.Create(member, units, 1);
+
+            // Legs of three-legged towers are oriented by their facing azimuth
+            double facingAzimuth = member.MemberType == MemberType.Leg
+                                   && member.NumberOfLegs == 3
+                                   && member.Material.MaterialType == MaterialType.Angle
+                ? member.FacingAzimuth
+                : double.NaN;
+
+            return memberProfile.CreateExtrudedMesh(
+                member.StartPoint,
+                member.EndPoint,
+                member.Rotation,
+                facingAzimuth);
         }
 
         /// <summary>
