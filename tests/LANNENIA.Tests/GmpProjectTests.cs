@@ -101,7 +101,8 @@ public class GmpProjectTests : IDisposable
         var meta = repo.GetMetadata(path);
 
         Assert.Equal(("Hill Site", "CSA-S37-18", 1, "1.0.0"), (meta.Title, meta.Standard, meta.TowerCount, meta.FileVersion));
-        Assert.InRange(meta.LastModified, DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(5)); // datetime('now') is UTC
+        Assert.Equal(DateTimeKind.Local, meta.LastModified.Kind); // stored as UTC, handed back as local time
+        Assert.InRange(meta.LastModified, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(5));
     }
 
     [Theory]

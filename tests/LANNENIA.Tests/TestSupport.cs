@@ -1,5 +1,4 @@
 using System.Collections;
-using Microsoft.Data.Sqlite;
 
 namespace LANNENIA.Tests;
 
@@ -13,7 +12,6 @@ internal sealed class TempWorkFolder : IDisposable
 
     public void Dispose()
     {
-        SqliteConnection.ClearAllPools();
         try { Directory.Delete(Path, recursive: true); } catch (IOException) { }
     }
 }

@@ -144,6 +144,21 @@ public class WorkspaceTests : IDisposable
     }
 
     [Fact]
+    public void DeleteProject_OfAListedGmp_LeavesItsPathFreeToSaveAgain()
+    {
+        var path = _dir.File("mast.gmp");
+        RepositoryFactory.CreateFromFile(path).Save(GmpProjectTests.FullProject(), path);
+        var listed = Service().GetProjectMetadata(path, RepositoryFactory.CreateFromFile(path));
+
+        Service().DeleteProject(listed);
+        var again = GmpProjectTests.FullProject();
+        again.Title = "Rebuilt";
+        RepositoryFactory.CreateFromFile(path).Save(again, path);
+
+        Assert.Equal("Rebuilt", RepositoryFactory.CreateFromFile(path).Load(path).Title);
+    }
+
+    [Fact]
     public void Search_FindsNodesThenProjectFilesByName()
     {
         var folder = MakeFiles("north", "Alpha-7.gmp", "beta.gmp");

@@ -139,7 +139,7 @@ namespace LANNENIA.DataAccess.SQLite
                             {
                                 Title = reader.IsDBNull(0) ? null : reader.GetString(0),
                                 Standard = GetStandardDisplayName(reader.GetInt32(1)),
-                                LastModified = DateTime.Parse(reader.GetString(2)),
+                                LastModified = DateTime.Parse(reader.GetString(2), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal),
                                 TowerCount = reader.GetInt32(3),
                                 FileVersion = reader.IsDBNull(4) ? "Unknown" : reader.GetString(4)
                             };
@@ -195,7 +195,8 @@ namespace LANNENIA.DataAccess.SQLite
             {
                 DataSource = filePath,
                 Mode = SqliteOpenMode.ReadWriteCreate,
-                Cache = SqliteCacheMode.Shared
+                Cache = SqliteCacheMode.Shared,
+                Pooling = false
             };
             var connection = new SqliteConnection(builder.ToString());
             connection.Open();

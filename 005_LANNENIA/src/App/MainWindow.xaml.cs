@@ -43,6 +43,7 @@ namespace LANNENIA
 		private TableDefinition _table;
 		private ObservableCollection<SpreadsheetRow> _rows = new ObservableCollection<SpreadsheetRow>();
 		private bool _settingUnits;
+		private UnitSystem _tableUnits;
 
 		public MainWindow()
 		{
@@ -269,9 +270,9 @@ namespace LANNENIA
 		}
 
 		/// <summary>
-		/// Hands the project and its first tower to the 3D view (project first, for its units and
+		/// Hands the project, its units and its first tower to the 3D view (project first, for its
 		/// azimuth; the tower setter does not rebuild) and lays the chosen table out again for the
-		/// project's standard and tower type.
+		/// project's standard and tower type, in the project's units.
 		/// </summary>
 		private void ShowProject(Project project, string path)
 		{
@@ -279,8 +280,10 @@ namespace LANNENIA
 			_projectPath = path;
 			_isDirty = false;
 			View3D.Project = project;
+			View3D.Units = project.Units;
 			View3D.Tower = project.Towers.FirstOrDefault();
 			View3D.Refresh();
+			_tableUnits = project.Units;
 			SetUnitsBox(project.Units);
 			ShowTable();
 			UpdateTitle();
@@ -456,7 +459,7 @@ namespace LANNENIA
 		}
 
 		/// <summary>
-		/// One text column per column definition: its title and the unit of the project's unit
+		/// One text column per column definition: its title and the unit of the table's unit
 		/// system, bound to the row's value at the column's position.
 		/// </summary>
 		private void BuildColumns()
@@ -465,7 +468,7 @@ namespace LANNENIA
 			for (int c = 0; c < _table.Columns.Count; c++)
 			{
 				var units = _table.Columns[c].Units;
-				var unit = _project.Units == UnitSystem.Metric ? units.Metric : units.Imperial;
+				var unit = _tableUnits == UnitSystem.Metric ? units.Metric : units.Imperial;
 				var title = ColumnTitle(c);
 				TableGrid.Columns.Add(new DataGridTextColumn
 				{
@@ -534,14 +537,14 @@ namespace LANNENIA
 		}
 
 		/// <summary>
-		/// The rules a column definition calls for, in the project's units: a number format
+		/// The rules a column definition calls for, in the table's units: a number format
 		/// ("0", "0.00", "0+.00") asks for a number, whole when the format has no decimals; a range
 		/// (either bound may be missing) for RangeValidationRule; allowed values for
 		/// ListValidationRule.
 		/// </summary>
 		private List<IValidationRule> GetRules(ColumnDefinition column)
 		{
-			var metric = _project.Units == UnitSystem.Metric;
+			var metric = _tableUnits == UnitSystem.Metric;
 			var min = metric ? column.MinMetric : column.MinImperial;
 			var max = metric ? column.MaxMetric : column.MaxImperial;
 			var format = (metric ? column.FormatMetric : column.FormatImperial).Pattern;
@@ -574,8 +577,8 @@ namespace LANNENIA
 		}
 
 		/// <summary>
-		/// Switching the project's units converts the rows of the table shown and relabels its
-		/// columns.
+		/// Switching the units converts the rows of the table shown and relabels its columns; the
+		/// rows are the window's own, so the project keeps its units.
 		/// </summary>
 		private void UnitsBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
@@ -587,18 +590,15 @@ namespace LANNENIA
 				SetUnitsBox(null);
 				return;
 			}
-			if (units == _project.Units)
+			if (units == _tableUnits)
 				return;
 
 			TableGrid.CommitEdit(DataGridEditingUnit.Row, true);
 			if (_table != null)
-				_unitConversion.ConvertViewModels(_rows, _table, _project.Units, units);
-			_project.Units = units;
-			_project.UnitsCode = UnitSystemMapper.ToCode(units);
-			_isDirty = true;
+				_unitConversion.ConvertViewModels(_rows, _table, _tableUnits, units);
+			_tableUnits = units;
 			if (_table != null)
 				BuildColumns();
-			UpdateTitle();
 		}
 
 		private void SetUnitsBox(object units)
