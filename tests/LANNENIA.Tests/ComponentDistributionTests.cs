@@ -1,3 +1,5 @@
+using LANNENIA.Common.Helpers;
+using LANNENIA.Core.Enums;
 using LANNENIA.Core.Models;
 using Svc = LANNENIA.Rendering.Services.ComponentDistributionService;
 
@@ -139,7 +141,7 @@ public class ComponentDistributionTests
     }
 
     [Fact]
-    public void AlignToNearestLeg_MeasuresAroundTheCircle_AndSetsFaceAndLegAzimuthOfOffsetRows()
+    public void AlignToNearestLeg_MeasuresAroundTheCircle_AndTurnsTheLegAzimuthOfOffsetRowsWithTheFace()
     {
         var row = new AntennaOffset { FaceAzimuth = 350, LegAzimuth = 200 };
         var tower = new Tower();
@@ -148,7 +150,40 @@ public class ComponentDistributionTests
         // legs at 10, 130 and 250: 350 is 20 from the leg at 10
         Svc.AlignToNearestLeg(tower, row, numberOfLegs: 3, towerAzimuth: 10);
 
-        Assert.Equal((10f, 10f), (row.FaceAzimuth, row.LegAzimuth));
+        Assert.Equal((10f, 220f), (row.FaceAzimuth, row.LegAzimuth));
+    }
+
+    [Fact]
+    public void Align_OnASquareTower_UsesItsLegsAndFacesWhereTheTowerIsDrawn()
+    {
+        var tower = new Tower();
+        tower.DiscreteApps.AddRange([App(10, 40, 0), App(20, 10, 0)]);
+
+        // legs at 45, 135, 225 and 315, faces at 0, 90, 180 and 270
+        Svc.AlignToNearestLeg(tower, tower.DiscreteApps[0], numberOfLegs: 4, towerAzimuth: 0);
+        Svc.AlignToNearestFace(tower, tower.DiscreteApps[1], numberOfFaces: 4, towerAzimuth: 0);
+
+        Assert.Equal(new[] { 45f, 0f }, tower.DiscreteApps.Select(a => a.LocationAzimuth));
+    }
+
+    [Fact]
+    public void CopyToAllFaces_OfAnOffsetRow_KeepsItsPlaceOnEachFace()
+    {
+        // on face 60, measured from the face's second leg (120)
+        var row = new DiscreteAppOffset { FaceAzimuth = 60, FaceOffset = 1.5f, LegAzimuth = 120, LegOffset = 2 };
+        var tower = new Tower();
+        tower.DiscreteAppsOffset.Add(row);
+        (double, double) Polar(DiscreteAppOffset r)
+        {
+            var p = OffsetPolarConverter.OffsetToPolar(0, (int)TowerType.Lattice_SelfSupporting, r.FaceAzimuth, r.FaceOffset, r.LegAzimuth, r.LegOffset, 3, 10);
+            return (Math.Round(p.Radius, 3), Math.Round(p.Azimuth % 360, 2));
+        }
+        var (radius, azimuth) = Polar(row);
+
+        var copies = Svc.CopyToAllFaces(tower, row, numberOfFaces: 3).Cast<DiscreteAppOffset>();
+
+        Assert.Equal(new[] { (radius, Math.Round((azimuth + 120) % 360, 2)), (radius, Math.Round((azimuth + 240) % 360, 2)) },
+            copies.Select(Polar));
     }
 
     [Fact]

@@ -194,14 +194,14 @@ namespace LANNENIA.Rendering.Services
                 case Antenna a: a.Azimuth = azimuth; break;
                 case AntennaMount am: am.Azimuth = azimuth; break;
                 case MicrowaveAntenna ma: ma.LocationAzimuth = azimuth; break;
-                // Offset types store both a face and a leg azimuth, and both are set to the same
-                // value.
-                case DiscreteAppOffset dao: dao.FaceAzimuth = azimuth; dao.LegAzimuth = azimuth; break;
-                case LadderOffset lo: lo.FaceAzimuth = azimuth; lo.LegAzimuth = azimuth; break;
-                case TxLineOffset to: to.FaceAzimuth = azimuth; to.LegAzimuth = azimuth; break;
-                case AntennaOffset ao: ao.FaceAzimuth = azimuth; ao.LegAzimuth = azimuth; break;
-                case AntennaMountOffset amo: amo.FaceAzimuth = azimuth; amo.LegAzimuth = azimuth; break;
-                case MicrowaveAntennaOffset mao: mao.FaceAzimuth = azimuth; mao.LegAzimuth = azimuth; break;
+                // Offset types store both a face and a leg azimuth: the face is set, and the leg
+                // turns by the same step, so the row stays measured from the same leg of its face.
+                case DiscreteAppOffset dao: dao.LegAzimuth = NormalizeAzimuth(dao.LegAzimuth + azimuth - dao.FaceAzimuth); dao.FaceAzimuth = azimuth; break;
+                case LadderOffset lo: lo.LegAzimuth = NormalizeAzimuth(lo.LegAzimuth + azimuth - lo.FaceAzimuth); lo.FaceAzimuth = azimuth; break;
+                case TxLineOffset to: to.LegAzimuth = NormalizeAzimuth(to.LegAzimuth + azimuth - to.FaceAzimuth); to.FaceAzimuth = azimuth; break;
+                case AntennaOffset ao: ao.LegAzimuth = NormalizeAzimuth(ao.LegAzimuth + azimuth - ao.FaceAzimuth); ao.FaceAzimuth = azimuth; break;
+                case AntennaMountOffset amo: amo.LegAzimuth = NormalizeAzimuth(amo.LegAzimuth + azimuth - amo.FaceAzimuth); amo.FaceAzimuth = azimuth; break;
+                case MicrowaveAntennaOffset mao: mao.LegAzimuth = NormalizeAzimuth(mao.LegAzimuth + azimuth - mao.FaceAzimuth); mao.FaceAzimuth = azimuth; break;
             }
         }
 
@@ -473,7 +473,7 @@ namespace LANNENIA.Rendering.Services
             List<object> group = ResolveGroup(tower, clickedComponent);
             float faceAngle = 360f / numberOfFaces;
             // Faces lie halfway between legs. For 3 faces at tower azimuth 0, faces are at 60, 180
-            // and 300.
+            // and 300; for 4, at 0, 90, 180 and 270.
             float halfFaceAngle = faceAngle / 2f;
 
             foreach (object member in group)
@@ -484,8 +484,9 @@ namespace LANNENIA.Rendering.Services
 
                 for (int f = 0; f < numberOfFaces; f++)
                 {
-                    // Legs at towerAzimuth + f*faceAngle, faces at towerAzimuth + f*faceAngle + halfFaceAngle
-                    float legAz = NormalizeAzimuth(towerAzimuth + (f * faceAngle) + halfFaceAngle);
+                    // Legs at towerAzimuth + f*faceAngle (turned 45 for any count but 3, as the tower
+                    // is drawn), faces halfway further on
+                    float legAz = NormalizeAzimuth(towerAzimuth + (numberOfFaces == 3 ? 0f : 45f) + (f * faceAngle) + halfFaceAngle);
                     // Distance is measured around the circle, so 350 and 10 count as 20 apart. A
                     // tie keeps the first face found, because the comparison is strict.
                     float dist = AzimuthDistance(currentAzimuth, legAz);
@@ -517,9 +518,10 @@ namespace LANNENIA.Rendering.Services
 
                 for (int l = 0; l < numberOfLegs; l++)
                 {
-                    // Legs are at the tower azimuth plus multiples of 360/n. For 4 legs at 45,
-                    // they are at 45, 135, 225 and 315.
-                    float legAz = NormalizeAzimuth(towerAzimuth + (l * legAngle));
+                    // Legs are at the tower azimuth plus multiples of 360/n, turned 45 for any count
+                    // but 3, as the tower is drawn: 4 legs at tower azimuth 0 are at 45, 135, 225
+                    // and 315.
+                    float legAz = NormalizeAzimuth(towerAzimuth + (numberOfLegs == 3 ? 0f : 45f) + (l * legAngle));
                     float dist = AzimuthDistance(currentAzimuth, legAz);
                     if (dist < bestDist)
                     {
