@@ -1,11 +1,11 @@
 // Lodrwc.cpp: stands in for the maker's native Lodrwc.dll on machines where that library cannot be
 // had (Linux/macOS builds and tests). It is a replacement written from its callers
-// (002_LANNENIADataAccess/src/Binary/Native/LodRWNative.cs, BinaryLodRepository.cs and the spec
-// shared/LODRWC.md), not the maker's code, and its .min files are in a format of its own: they are
+// (002_LANNENIADataAccess/src/Binary/Native/LodRWNative.cs and BinaryLodRepository.cs), not the
+// maker's code, and its .min files are in a format of its own: they are
 // not interchangeable with files written by the real library.
 //
-// Exports only the functions the C# code calls (the 26 never-called Read* of LODRWC.md §3.7 are
-// left out). One global object, created by createCLodRW and freed by DeleteObj, holds the header
+// Exports only the functions the C# code calls (the Read* functions that LodRWNative.cs declares
+// and nothing calls are left out). One global object, created by createCLodRW and freed by DeleteObj, holds the header
 // and one vector per record kind. Write mode keeps what the Write* calls give and writes the file at
 // DeleteObj; read mode parses and checks the file in createCLodRW (header), ReadLod fills the vectors.
 //
@@ -30,7 +30,7 @@
 enum { OK = 0, ERR_OPEN = -1, ERR_FORMAT = -2, ERR_MODE = -3, ERR_INDEX = -4, ERR_WRITE = -5, ERR_ARG = -6,
        ERR_OBJDOESNTEXIST = -999 };
 
-// ---------------------------------------------------------------- structs (LODRWC.md §2)
+// ---------------------------------------------------------------- structs (the packed layouts of LodRWNative.cs)
 #pragma pack(push, 1)
 struct Comment { char Text[81]; char IsCommentLine[2]; };
 struct MetaData { char location[81], location_id[81], owner[81], fabricator[81], installer[81], client[81], country[81],
@@ -94,7 +94,7 @@ struct NativeOutrigger { float guyelev, mast_top_elev, mast_bot_elev; int32_t id
 struct NativeLadderGeometryOffset { int32_t group; float elev, width, step, faceazim, faceoffset, legazim, legoffset, orientation;
                                     int32_t rail, rung, safety_rail; Comment comment; };
 
-#define SIZE(T, n) static_assert(sizeof(T) == n, #T " size must match LODRWC.md section 2")
+#define SIZE(T, n) static_assert(sizeof(T) == n, #T " size must match its packed struct in LodRWNative.cs")
 SIZE(Comment, 83); SIZE(MetaData, 2592); SIZE(NativeMastGeometry, 120); SIZE(NativePanelProperty, 136);
 SIZE(NativeG_MaterialType, 132); SIZE(NativeG_MaterialProperty, 107); SIZE(NativeTowerComponent, 140);
 SIZE(NativeLadderGeometry, 132); SIZE(NativeTxLine, 156); SIZE(NativeTxLineCluster, 124); SIZE(NativeMount, 152);
@@ -207,7 +207,7 @@ struct LodRW {
         memcpy(&h, file.data() + sizeof MAGIC - 1 + sizeof version, sizeof h);
         return parse(false) ? OK : ERR_FORMAT;
     }
-    // Fields the library computes (LODRWC.md §8), from the pole sections:
+    // Fields the library computes, never written by the program, from the pole sections:
     //  polesectionId: 1-based position of the section (for assemblies and holes: of the section named by secname, 0 = none);
     //  actualbotelev = elvbase, actualtopelev = elvbase + section length;
     //  sliplength: overlap with the assembly below (its actual top minus this actual bottom, >= 0);
@@ -350,7 +350,7 @@ EXPORT int32_t CALL WriteMetaData(const char* location, const char* location_id,
     put(m.date_mod, date_mod); put(m.comment, comment);
     return OK;
 }
-// Both act on the record written last (the C# calls them right after each record write, LODRWC.md §5).
+// Both act on the record written last (the C# calls them right after each record write).
 EXPORT int32_t CALL WriteComment(const char* text) {
     NEED_WRITE;
     Comment* c = g->lastColl ? g->lastColl->last() : nullptr;

@@ -2,7 +2,7 @@
 """STAND-IN for the STL -> U3D converter that Pdf3DExportService runs as
     python stl_to_u3d.py <in.stl> <out.u3d>
 
-The real converter is not available. This stand-in reads a binary STL (FORMATS.md section 9) and
+The real converter is not available. This stand-in reads a binary STL (80-byte header, uint32 count, 50-byte triangles) and
 writes the plainest U3D file (ECMA-363) that carries its triangles: a file header, a view node
 "Default" with its view resource, a model node "Mesh" with a shading modifier, a lit texture shader
 and a material, a CLOD mesh declaration and one CLOD base mesh continuation holding every position
@@ -95,15 +95,16 @@ def mesh_of(triangles):
 
 
 def view_matrix(positions):
-    """Camera transform (column-major 4x4) looking north (+Y) at the model, Z up (the STL frame)."""
+    """Camera transform (column-major 4x4) looking north at the model from its side, Y up: the
+    export writes the tower's (X, Z, -Y), so its height runs along +Y and north along -Z."""
     lo = [min(p[i] for p in positions) for i in range(3)]
     hi = [max(p[i] for p in positions) for i in range(3)]
     centre = [(a + b) / 2 for a, b in zip(lo, hi)]
     radius = max(math.dist(lo, hi) / 2, 1e-3)
     distance = radius / math.tan(math.radians(34.5 / 2)) * 1.2
-    eye = (centre[0], centre[1] - distance, centre[2])
-    # columns: camera x = east, camera y (up) = +Z, camera z (it looks down -z) = -Y, position
-    return [1, 0, 0, 0, 0, 0, 1, 0, 0, -1, 0, 0, eye[0], eye[1], eye[2], 1], distance + 2 * radius
+    eye = (centre[0], centre[1], centre[2] + distance)
+    # columns: camera x = east (+X), camera y (up) = +Y, camera z (it looks down -z) = +Z, position
+    return [1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, eye[0], eye[1], eye[2], 1], distance + 2 * radius
 
 
 def u3d(triangles):

@@ -6,7 +6,7 @@ using LANNENIA.Rendering.Utilities;
 namespace LANNENIA.Tests;
 
 /// <summary>
-/// Antenna definition files (FORMATS.md §5) made with AntennaFileEncryptor and read back the way
+/// Antenna definition files made with AntennaFileEncryptor and read back the way
 /// the 3D view reads them. One test writes under LanneniaPaths' built-in AntennasDB folder and
 /// reads LanneniaPaths.Instance, so the class shares the settings collection (not run in parallel).
 /// </summary>

@@ -6,7 +6,7 @@ using Svc = LANNENIA.Rendering.Services.ComponentDistributionService;
 namespace LANNENIA.Tests;
 
 /// <summary>
-/// The Shift+right-click jobs of the 3D view (HOSTING.md §3, J8) on a Tower: the service makes
+/// The Shift+right-click jobs of the 3D view on a Tower: the service makes
 /// copies (the view then adds them with AddToTower), or moves and removes the clicked item and
 /// its group in place.
 /// </summary>

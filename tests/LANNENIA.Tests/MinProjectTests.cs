@@ -7,7 +7,7 @@ using LANNENIA.DataAccess.Repository;
 
 namespace LANNENIA.Tests;
 
-/// <summary>.min projects: BinaryLodRepository over the native Lodrwc.dll (spec: LODRWC.md).</summary>
+/// <summary>.min projects: BinaryLodRepository over the native Lodrwc.dll.</summary>
 public class MinProjectTests : IDisposable
 {
     private readonly TempWorkFolder _dir = new();
@@ -32,7 +32,7 @@ public class MinProjectTests : IDisposable
         nameof(Tower.MicrowaveAntennasOffset), nameof(Tower.AntennasOffset), nameof(Tower.AntennaMountsOffset),
     };
 
-    /// <summary>Computed by the library, never written by the program (LODRWC.md §8).</summary>
+    /// <summary>Computed by the library, never written by the program.</summary>
     private static readonly HashSet<string> ComputedByLibrary = new() { "PoleSectionId", "ActualTopElevation", "ActualBottomElevation", "Ratio", "SlipLength" };
 
     private static readonly string[] MaterialCodes = { "L", "P" }; // Angle, Pipe: neither is the fallback of an unknown code
@@ -129,7 +129,7 @@ public class MinProjectTests : IDisposable
         return path;
     }
 
-    /// <summary>A record whose settable text, enum and number fields all hold distinct values that fit the file (LODRWC.md §7).</summary>
+    /// <summary>A record whose settable text, enum and number fields all hold distinct values that fit the file.</summary>
     private object Fill(Type type, int row)
     {
         var record = Activator.CreateInstance(type)!;

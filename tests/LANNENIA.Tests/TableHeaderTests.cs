@@ -7,7 +7,7 @@ namespace LANNENIA.Tests;
 
 public class TableHeaderTests : IDisposable
 {
-    // The worked example of FORMATS.md §3.
+    // A whole table header file: a comment, the standards and tower types it serves, two tables.
     private const string Example = """
         // comment lines start with //
         ~TIA-222-H,CSA-S37-18;Lattice_SelfSupporting

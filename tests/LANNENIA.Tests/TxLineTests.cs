@@ -8,7 +8,7 @@ public class TxLineTests : IDisposable
     private readonly TempWorkFolder _dir = new();
     public void Dispose() => _dir.Dispose();
 
-    /// <summary>One 40-byte record of FORMATS.md §4.</summary>
+    /// <summary>One 40-byte record of a tx-line catalogue file.</summary>
     private static byte[] Record(string type, float size, float dv, float dh, float weight, int shape, string name)
     {
         var bytes = new byte[40];

@@ -1,6 +1,7 @@
 // Stand-in for HelixToolkit.Wpf's DefaultLights, GridLinesVisual3D and LinesVisual3D, written from
 // LANNENIA's callers (Views/Tower3DView.xaml): plain ModelVisual3Ds built from WPF's own 3D types.
-// Lines are drawn as thin boxes in model units (Thickness x 0.01), not screen pixels.
+// Lines are drawn as thin boxes whose width follows Thickness as screen pixels would at a view that
+// frames them: Thickness x the lines' extent / 800.
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
@@ -46,7 +47,7 @@ namespace HelixToolkit.Wpf
     /// <summary>Line segments between consecutive point pairs (0-1, 2-3, ...).</summary>
     public class LinesVisual3D : ModelVisual3D
     {
-        private const double LineWidthScale = 0.01; // model units per unit of Thickness
+        private const double PixelsAcrossFramedView = 800; // a framed view spans the lines' extent over about this many pixels
 
         public static readonly DependencyProperty PointsProperty = DependencyProperty.Register(
             nameof(Points), typeof(Point3DCollection), typeof(LinesVisual3D), new PropertyMetadata(null, Changed));
@@ -66,7 +67,9 @@ namespace HelixToolkit.Wpf
             var pts = Points;
             if (pts == null || pts.Count < 2 || Thickness <= 0) { Content = null; return; }
             var mesh = new MeshGeometry3D();
-            double w = Thickness * LineWidthScale;
+            var bounds = Rect3D.Empty;
+            foreach (var p in pts) bounds.Union(p);
+            double w = Thickness * new Vector3D(bounds.SizeX, bounds.SizeY, bounds.SizeZ).Length / PixelsAcrossFramedView;
             for (int i = 0; i + 1 < pts.Count; i += 2)
                 LineGeometry.AddBox(mesh, pts[i], pts[i + 1], w);
             mesh.Freeze();
