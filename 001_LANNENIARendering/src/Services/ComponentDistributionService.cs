@@ -196,13 +196,15 @@ namespace LANNENIA.Rendering.Services
                 case MicrowaveAntenna ma: ma.LocationAzimuth = azimuth; break;
                 // Offset types store both a face and a leg azimuth: the face is set, and the leg
                 // turns by the same step, so the row stays measured from the same leg of its face.
-                case DiscreteAppOffset dao: dao.LegAzimuth = NormalizeAzimuth(dao.LegAzimuth + azimuth - dao.FaceAzimuth); dao.FaceAzimuth = azimuth; break;
-                case LadderOffset lo: lo.LegAzimuth = NormalizeAzimuth(lo.LegAzimuth + azimuth - lo.FaceAzimuth); lo.FaceAzimuth = azimuth; break;
-                case TxLineOffset to: to.LegAzimuth = NormalizeAzimuth(to.LegAzimuth + azimuth - to.FaceAzimuth); to.FaceAzimuth = azimuth; break;
-                case AntennaOffset ao: ao.LegAzimuth = NormalizeAzimuth(ao.LegAzimuth + azimuth - ao.FaceAzimuth); ao.FaceAzimuth = azimuth; break;
-                case AntennaMountOffset amo: amo.LegAzimuth = NormalizeAzimuth(amo.LegAzimuth + azimuth - amo.FaceAzimuth); amo.FaceAzimuth = azimuth; break;
-                case MicrowaveAntennaOffset mao: mao.LegAzimuth = NormalizeAzimuth(mao.LegAzimuth + azimuth - mao.FaceAzimuth); mao.FaceAzimuth = azimuth; break;
+                case DiscreteAppOffset dao: dao.LegAzimuth = TurnedWithFace(dao.LegAzimuth, dao.FaceAzimuth); dao.FaceAzimuth = azimuth; break;
+                case LadderOffset lo: lo.LegAzimuth = TurnedWithFace(lo.LegAzimuth, lo.FaceAzimuth); lo.FaceAzimuth = azimuth; break;
+                case TxLineOffset to: to.LegAzimuth = TurnedWithFace(to.LegAzimuth, to.FaceAzimuth); to.FaceAzimuth = azimuth; break;
+                case AntennaOffset ao: ao.LegAzimuth = TurnedWithFace(ao.LegAzimuth, ao.FaceAzimuth); ao.FaceAzimuth = azimuth; break;
+                case AntennaMountOffset amo: amo.LegAzimuth = TurnedWithFace(amo.LegAzimuth, amo.FaceAzimuth); amo.FaceAzimuth = azimuth; break;
+                case MicrowaveAntennaOffset mao: mao.LegAzimuth = TurnedWithFace(mao.LegAzimuth, mao.FaceAzimuth); mao.FaceAzimuth = azimuth; break;
             }
+
+            float TurnedWithFace(float legAzimuth, float faceAzimuth) => NormalizeAzimuth(legAzimuth + azimuth - faceAzimuth);
         }
 
         /// <summary>
@@ -484,9 +486,8 @@ namespace LANNENIA.Rendering.Services
 
                 for (int f = 0; f < numberOfFaces; f++)
                 {
-                    // Legs at towerAzimuth + f*faceAngle (turned 45 for any count but 3, as the tower
-                    // is drawn), faces halfway further on
-                    float legAz = NormalizeAzimuth(towerAzimuth + (numberOfFaces == 3 ? 0f : 45f) + (f * faceAngle) + halfFaceAngle);
+                    // Legs at the first leg + f*faceAngle, faces halfway further on
+                    float legAz = NormalizeAzimuth(FirstLegAzimuth(numberOfFaces, towerAzimuth) + (f * faceAngle) + halfFaceAngle);
                     // Distance is measured around the circle, so 350 and 10 count as 20 apart. A
                     // tie keeps the first face found, because the comparison is strict.
                     float dist = AzimuthDistance(currentAzimuth, legAz);
@@ -518,10 +519,9 @@ namespace LANNENIA.Rendering.Services
 
                 for (int l = 0; l < numberOfLegs; l++)
                 {
-                    // Legs are at the tower azimuth plus multiples of 360/n, turned 45 for any count
-                    // but 3, as the tower is drawn: 4 legs at tower azimuth 0 are at 45, 135, 225
-                    // and 315.
-                    float legAz = NormalizeAzimuth(towerAzimuth + (numberOfLegs == 3 ? 0f : 45f) + (l * legAngle));
+                    // Legs are at the first leg plus multiples of 360/n: 4 legs at tower azimuth 0
+                    // are at 45, 135, 225 and 315.
+                    float legAz = NormalizeAzimuth(FirstLegAzimuth(numberOfLegs, towerAzimuth) + (l * legAngle));
                     float dist = AzimuthDistance(currentAzimuth, legAz);
                     if (dist < bestDist)
                     {
@@ -532,6 +532,13 @@ namespace LANNENIA.Rendering.Services
                 SetAzimuth(member, bestLeg);
             }
         }
+
+        /// <summary>
+        /// The first leg is at the tower azimuth, turned 45 for any leg count but 3, as the tower is
+        /// drawn (TowerGeometryBuilder.GetLegAngle).
+        /// </summary>
+        private static float FirstLegAzimuth(int numberOfLegs, float towerAzimuth) =>
+            towerAzimuth + (numberOfLegs == 3 ? 0f : 45f);
 
         /// <summary>
         /// Deletes a component (or all members of its group) from the tower.

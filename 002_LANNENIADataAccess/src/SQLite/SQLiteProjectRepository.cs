@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -139,7 +140,7 @@ namespace LANNENIA.DataAccess.SQLite
                             {
                                 Title = reader.IsDBNull(0) ? null : reader.GetString(0),
                                 Standard = GetStandardDisplayName(reader.GetInt32(1)),
-                                LastModified = DateTime.Parse(reader.GetString(2), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal),
+                                LastModified = DateTime.Parse(reader.GetString(2), CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal),
                                 TowerCount = reader.GetInt32(3),
                                 FileVersion = reader.IsDBNull(4) ? "Unknown" : reader.GetString(4)
                             };
