@@ -66,7 +66,7 @@ namespace LANNENIA.Rendering.Builders.LadderGeometry
             var bottomPosition = GetLadderPosition(
                 ladder.ElevationBottom,
                 Math.Abs(ladder.DistanceBottom),
-                ladder.AzimuthBottom,
+                azimuthBottom,
                 followTaper);
 
             // A top distance of zero means "not given": the top position is rebuilt from the face

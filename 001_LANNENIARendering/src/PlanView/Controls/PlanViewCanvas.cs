@@ -461,7 +461,8 @@ namespace LANNENIA.Rendering.PlanView.Controls
         /// Plan position of the object at this canvas's elevation. Azimuths are clockwise from
         /// north, so X = d sin(az) and Y = d cos(az), as the plan builders place objects. A ladder
         /// is where its two rails are drawn, halfway between them, since its geometry builder
-        /// takes the size of DistanceBottom and rebuilds a top distance of 0 from the face.
+        /// turns a negative DistanceBottom to the opposite side and rebuilds a top distance of 0
+        /// from the face.
         /// </summary>
         private bool TryGetLocation(object source, out Point location)
         {
@@ -475,7 +476,7 @@ namespace LANNENIA.Rendering.PlanView.Controls
             (double Distance, double Azimuth)? polar = source switch
             {
                 DiscreteApp d => (d.LocationDistance, d.LocationAzimuth),
-                Ladder l => top ? (l.DistanceTop, l.AzimuthTop) : (Math.Abs(l.DistanceBottom), l.AzimuthBottom),
+                Ladder l => top ? (l.DistanceTop, l.AzimuthTop) : (l.DistanceBottom, l.AzimuthBottom),
                 TxLine t => top ? (t.DistanceTop, t.AzimuthTop) : (t.DistanceBottom, t.AzimuthBottom),
                 Antenna a => (a.Distance, a.Azimuth),
                 AntennaMount m => (m.Distance, m.Azimuth),
