@@ -160,7 +160,7 @@ namespace LANNENIA.Rendering.Builders.MicrowaveAntennaBuilder
         private double CalculateShroudDepth(double diameter)
         {
             // Formula: shroud depth = 1 + (antenna diameter - 2) * 0.25 for English
-            // Formula: shroud depth = 0.3048 + (antenna diameter - 0.6096) * 0.0762 for Metric
+            // Formula: shroud depth = 0.3048 + (antenna diameter - 0.6096) * 0.25 for Metric
             // diameter is already passed in the correct unit system
             
             double unitFactor, offset, divisor;
@@ -173,10 +173,10 @@ namespace LANNENIA.Rendering.Builders.MicrowaveAntennaBuilder
             }
             else
             {
-                // Metric: 0.3048 meters + (diameter_m - 0.6096) * 0.0762
+                // Metric: 0.3048 meters + (diameter_m - 0.6096) * 0.25
                 unitFactor = 0.3048;
                 offset = 0.6096; // 2 feet in meters
-                divisor = 0.0762; // 0.25 feet in meters
+                divisor = 0.25; // slope is a ratio, the same in any unit
             }
             
             // The metric constants are the English ones converted, so both systems give the same
