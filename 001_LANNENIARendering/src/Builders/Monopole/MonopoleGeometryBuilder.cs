@@ -45,7 +45,8 @@ namespace LANNENIA.Rendering.Builders.Monopole
             // Build lookup dictionaries.
             var sectionLookup = tower.PoleSections.Active()
                 .Where(s => !string.IsNullOrEmpty(s.SectionName))
-                .ToDictionary(s => s.SectionName, s => s, StringComparer.OrdinalIgnoreCase);
+                .GroupBy(s => s.SectionName.Trim(), StringComparer.OrdinalIgnoreCase)
+                .ToDictionary(g => g.Key, g => g.Last(), StringComparer.OrdinalIgnoreCase);
 
             var flangeLookup = new Dictionary<int, PoleFlange>();
             if (tower.PoleFlanges != null)
@@ -571,8 +572,8 @@ namespace LANNENIA.Rendering.Builders.Monopole
             int innerSegments = poleSides > 0 ? poleSides : CircleSegments;
             // When the flange bore is smaller than the pole diameter, the flange outline follows
             // the pole's polygon sides. Otherwise it is drawn as a circle. If poleSides is 0 in
-            // the polygon case, the outer ring has no points.
-            int outerSegments = innerDiam < poleDiameterModel ? poleSides : CircleSegments;
+            // the polygon case, the outer ring uses the circle segment count.
+            int outerSegments = innerDiam < poleDiameterModel ? innerSegments : CircleSegments;
 
             flangeData.FlangeMesh = BuildFlangeMesh(
                 flangeBottomZ, flangeTopZ,
