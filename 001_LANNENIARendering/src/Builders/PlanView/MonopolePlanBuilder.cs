@@ -377,6 +377,8 @@ namespace LANNENIA.Rendering.Builders.PlanView
                 return shapes;
 
             var section = sectionData.PoleSection;
+            if (section == null)
+                return shapes;
 
             // Get the actual cross-section dimensions at this elevation
             double elevFraction = GetElevationFraction(sectionData, elevation);
