@@ -161,11 +161,11 @@ namespace LANNENIA.Rendering.Builders
             for (int i = 0; i < numLegs; i++)
             {
                 // Converts GetLegAngle from radians to degrees and adds 180. For 4 legs this is
-                // replaced by i * 90, which ignores TowerAzimuth.
+                // replaced by i * 90 plus TowerAzimuth.
                 double legAngle = GetLegAngle(numLegs, i) * 180 / Math.PI + 180;
                 if (numLegs == 4)
                 {
-                    legAngle = i * 90;
+                    legAngle = i * 90 + TowerAzimuth;
                 }
                 var leg = new MemberData
                 {
