@@ -11,8 +11,8 @@ namespace LANNENIA.Rendering.Common
     public static class BusyIndicator
     {
         /// <summary>
-        /// Only one window is tracked. Calling Show a second time replaces the reference, and the
-        /// earlier window can then no longer be closed through this class.
+        /// Only one window is tracked. Calling Show a second time closes the earlier window
+        /// before the new one is shown.
         /// </summary>
         private static Window? _busyWindow;
 
@@ -20,6 +20,7 @@ namespace LANNENIA.Rendering.Common
         {
             // This must run on the UI thread and needs Application.Current.MainWindow as its owner
             // for CenterOwner positioning to work.
+            _busyWindow?.Close();
             _busyWindow = new Window
             {
                 Title = "Please Wait",
