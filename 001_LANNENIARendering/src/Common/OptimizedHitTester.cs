@@ -27,6 +27,7 @@ namespace LANNENIA.Rendering.Common
             public GeometryModel3D Model { get; set; } = null!;
             public object? Tag { get; set; }
             public Rect3D Bounds { get; set; }
+            public Transform3D? Transform { get; set; }
         }
 
         public class HitTestResult
@@ -76,12 +77,17 @@ namespace LANNENIA.Rendering.Common
 
         private IEnumerable<HitTestItem> CollectHitTestItems(Model3D model)
         {
-            // Only MeshGeometry3D models are collected. The transforms of Model3DGroup objects are
-            // not applied here, so the bounds come only from each model's own Bounds.
+            return CollectHitTestItems(model, Matrix3D.Identity);
+        }
+
+        private IEnumerable<HitTestItem> CollectHitTestItems(Model3D model, Matrix3D parent)
+        {
+            // Only MeshGeometry3D models are collected. The transforms of enclosing Model3DGroup
+            // objects are accumulated and applied to each model's bounds and transform.
             if (model is GeometryModel3D geometryModel && geometryModel.Geometry is MeshGeometry3D)
             {
                 // Calculate and cache bounds
-                var bounds = geometryModel.Bounds;
+                var bounds = new MatrixTransform3D(parent).TransformBounds(geometryModel.Bounds);
                 if (!bounds.IsEmpty)
                 {
                     _boundsCache[geometryModel] = bounds;
@@ -89,15 +95,17 @@ namespace LANNENIA.Rendering.Common
                     {
                         Model = geometryModel,
                         Tag = geometryModel.GetValue(FrameworkContentElement.TagProperty),
-                        Bounds = bounds
+                        Bounds = bounds,
+                        Transform = new MatrixTransform3D((geometryModel.Transform ?? Transform3D.Identity).Value * parent)
                     };
                 }
             }
             else if (model is Model3DGroup group)
             {
+                Matrix3D groupMatrix = (group.Transform ?? Transform3D.Identity).Value * parent;
                 foreach (var child in group.Children)
                 {
-                    foreach (var item in CollectHitTestItems(child))
+                    foreach (var item in CollectHitTestItems(child, groupMatrix))
                     {
                         yield return item;
                     }
@@ -210,7 +218,7 @@ namespace LANNENIA.Rendering.Common
                 // Perform precise triangle intersection
                 if (item.Model.Geometry is MeshGeometry3D mesh)
                 {
-                    if (TryHitTestTriangles(ray, mesh, item.Model.Transform, out double distance, out Point3D hitPoint))
+                    if (TryHitTestTriangles(ray, mesh, item.Transform, out double distance, out Point3D hitPoint))
                     {
                         // A result is added only when it is closer than every earlier one, so the
                         // list holds successively nearer hits, not every model along the ray.
