@@ -215,9 +215,9 @@ namespace LANNENIA.Rendering.CrossSections
             // If the axis is parallel to the normal, the cross product is zero and Normalize
             // returns NaN, so the caps end up with NaN positions.
             var capAxis = System.Numerics.Vector3.Normalize(System.Numerics.Vector3.Cross(tubeAxis, normal));
-            // Both caps use the same outline and frame, so they face the same way; only the origin
-            // changes from start to end.
-            meshBuilder.AddPolygon(vertices, normal, capAxis, start);
+            // Both caps use the same frame; the start cap takes the outline in reverse order so
+            // each cap faces outward from its end.
+            meshBuilder.AddPolygon(Enumerable.Reverse(vertices).ToList(), normal, capAxis, start);
             meshBuilder.AddPolygon(vertices, normal, capAxis, end);
 
             // Build mesh geometry from builder (in model units - meters)
@@ -427,7 +427,7 @@ namespace LANNENIA.Rendering.CrossSections
             // The caps use their own positions, so cap and wall vertices are not shared. Normals
             // are therefore not averaged across the sharp edges.
             meshBuilder.AddPolygon(vertices, right, up, start);
-            meshBuilder.AddPolygon(vertices, right, up, end);
+            meshBuilder.AddPolygon(Enumerable.Reverse(vertices).ToList(), right, up, end);
 
             return ToWpfMesh(meshBuilder.ToMesh());
         }
