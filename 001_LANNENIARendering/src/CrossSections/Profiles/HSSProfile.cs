@@ -184,8 +184,9 @@ public class HSSProfile : CrossSectionProfileBase
         // The cap frame is built from the reference up and its cross product with the direction,
         // so the cap vertices are placed in the same plane as the tube sections.
         var zAxis = System.Numerics.Vector3.Normalize(System.Numerics.Vector3.Cross(direction, referenceUp));
-        AddRectangularAnnularCap(builder, startPos, direction, referenceUp, zAxis, outerSection, innerSection);
-        AddRectangularAnnularCap(builder, endPos, direction, referenceUp, zAxis, outerSection, innerSection);
+        var xAxis = System.Numerics.Vector3.Normalize(System.Numerics.Vector3.Cross(zAxis, direction));
+        AddRectangularAnnularCap(builder, startPos, -direction, xAxis, zAxis, outerSection, innerSection);
+        AddRectangularAnnularCap(builder, endPos, direction, xAxis, zAxis, outerSection, innerSection);
 
         return ToWpfMesh(builder.ToMesh());
     }
@@ -225,6 +226,7 @@ public class HSSProfile : CrossSectionProfileBase
 
         var outerStart = startIndex;
         var innerStart = startIndex + outerCount;
+        var flip = System.Numerics.Vector3.Dot(System.Numerics.Vector3.Cross(sectionXAxis, sectionYAxis), normal) > 0;
 
         for (int i = 0; i < outerCount; i++)
         {
@@ -236,11 +238,11 @@ public class HSSProfile : CrossSectionProfileBase
             var i1 = innerStart + (i + 1) % outerCount;
 
             builder.TriangleIndices.Add(o0);
-            builder.TriangleIndices.Add(i0);
+            builder.TriangleIndices.Add(flip ? o1 : i0);
+            builder.TriangleIndices.Add(flip ? i0 : o1);
             builder.TriangleIndices.Add(o1);
-            builder.TriangleIndices.Add(o1);
-            builder.TriangleIndices.Add(i0);
-            builder.TriangleIndices.Add(i1);
+            builder.TriangleIndices.Add(flip ? i1 : i0);
+            builder.TriangleIndices.Add(flip ? i0 : i1);
         }
     }
 
