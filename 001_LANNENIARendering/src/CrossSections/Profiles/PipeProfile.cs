@@ -88,6 +88,7 @@ public class PipeProfile : CrossSectionProfileBase
             false, 
             false);
 
+        int innerStart = builder.TriangleIndices.Count;
         builder.AddTube(
             new[] { startPos, endPos }, 
             (float)InnerDiameter, 
@@ -95,6 +96,12 @@ public class PipeProfile : CrossSectionProfileBase
             false, 
             false, 
             false);
+
+        // The inner tube's triangles are rewound so its faces point into the bore.
+        for (int t = innerStart; t + 2 < builder.TriangleIndices.Count; t += 3)
+        {
+            (builder.TriangleIndices[t + 1], builder.TriangleIndices[t + 2]) = (builder.TriangleIndices[t + 2], builder.TriangleIndices[t + 1]);
+        }
 
         // The start cap faces back along the member and the end cap faces forward, so each points
         // out of the solid.
