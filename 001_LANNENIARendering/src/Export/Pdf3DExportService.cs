@@ -199,10 +199,11 @@ namespace LANNENIA.Rendering.Export
                     $"System error: {ex.Message}", exe, ex);
             }
 
-            // Both streams are read to the end before waiting. Because stdout is read first, a
-            // converter that fills the stderr buffer could stall this call.
+            // Both streams are read to the end before waiting. Stderr is drained in the
+            // background while stdout is read, so neither pipe can fill and stall the converter.
+            var stderrTask = proc.StandardError.ReadToEndAsync();
             string stdout = proc.StandardOutput.ReadToEnd();
-            string stderr = proc.StandardError.ReadToEnd();
+            string stderr = stderrTask.Result;
 
             // The 2-minute timeout starts only after both streams close, so it does not bound a
             // converter that keeps its output open.
