@@ -97,7 +97,7 @@ public static class WireframeHelper
         // ---- Phase 2: Build edge adjacency (quantized positions) ----
         // Quantize positions to remove floating-point noise in shared geometry
         var edgeFaces = new Dictionary<long, List<int>>();
-        var hashToCanonical = new Dictionary<long, int>();
+        var keyToCanonical = new Dictionary<(int, int, int), int>();
         var uniquePositions = new List<Point3D>();
         // Vertices duplicated for separate normals or UVs merge here, so seams on a smooth surface
         // do not read as boundaries.
@@ -106,15 +106,15 @@ public static class WireframeHelper
         // First pass: build canonical position map
         for (int i = 0; i < positions.Count; i++)
         {
-            // Coordinates are rounded to 1e-4 units before hashing. Points closer than that can
+            // Coordinates are rounded to 1e-4 units before keying. Points closer than that can
             // still fall on opposite sides of a rounding step and stay separate. Coordinates
-            // beyond about 214748 units overflow the int cast. Distinct positions whose hashes
-            // collide are merged into the first one seen.
-            long hash = PositionHash(positions[i]);
-            if (!hashToCanonical.TryGetValue(hash, out int canonical))
+            // beyond about 214748 units overflow the int cast. Positions with equal rounded
+            // coordinates are merged into the first one seen.
+            var key = QuantizedPosition(positions[i]);
+            if (!keyToCanonical.TryGetValue(key, out int canonical))
             {
                 canonical = uniquePositions.Count;
-                hashToCanonical[hash] = canonical;
+                keyToCanonical[key] = canonical;
                 uniquePositions.Add(positions[i]);
             }
             posToCanonical[i] = canonical;
@@ -204,18 +204,10 @@ public static class WireframeHelper
         faces.Add(faceIndex);
     }
 
-    private static long PositionHash(Point3D p)
+    private static (int, int, int) QuantizedPosition(Point3D p)
     {
-        int x = (int)Math.Round(p.X * 10000);
-        int y = (int)Math.Round(p.Y * 10000);
-        int z = (int)Math.Round(p.Z * 10000);
-        unchecked
-        {
-            long hash = 17L;
-            hash = hash * 31 + x;
-            hash = hash * 31 + y;
-            hash = hash * 31 + z;
-            return hash;
-        }
+        return ((int)Math.Round(p.X * 10000),
+                (int)Math.Round(p.Y * 10000),
+                (int)Math.Round(p.Z * 10000));
     }
 }
