@@ -99,10 +99,10 @@ namespace LANNENIA.Rendering.PlanView.Builders
                 // Add 180 degrees to original leg rotation, or set to 0 for 4-leg towers
                 double legRotation = (legAngle * 180.0 / Math.PI) + 180.0;
                 // Four-leg towers override the radial rotation, so each leg sits at a multiple of
-                // 90 degrees whatever the azimuth is.
+                // 90 degrees offset by the tower azimuth.
                 if (numLegs == 4)
                 {
-                    legRotation = i * 90.0; // face flat to center: 0, 90, 180, 270
+                    legRotation = i * 90.0 + _towerAzimuth; // face flat to center: 0, 90, 180, 270 plus azimuth
                 }
 
                 // Create geometry for this leg based on profile
