@@ -156,10 +156,11 @@ namespace LANNENIA.Rendering.PlanView.Helpers
             Point beforeWorld = CanvasToWorld(centerCanvasPoint);
 
             // Apply zoom
+            double previousScale = Scale;
             Scale *= zoomFactor;
 
-            // Clamp scale to reasonable range
-            Scale = Math.Max(1, Math.Min(10000, Scale));
+            // Clamp scale to reasonable range, widened to include the scale before this zoom
+            Scale = Math.Max(Math.Min(1, previousScale), Math.Min(Math.Max(10000, previousScale), Scale));
 
             // Calculate where the world point should be after zoom
             double canvasXAfter = beforeWorld.X * Scale + CanvasSize.Width / 2 + Offset.X;
