@@ -76,12 +76,12 @@ namespace LANNENIA.Rendering.PlanView.Helpers
             // Check if this is a vertical member (length near zero in plan view)
             if (length < 0.01)
             {
-                // Vertical member - use profile shape with rotation applied to geometry
+                // Vertical member - use profile shape with the member's rotation applied
                 var profileGeometry = ProfileToGeometryConverter.GetProfileGeometry(member, _units);
                 var profileShape = new ProfileShape
                 {
                     Position = center,
-                    Rotation = 0,
+                    Rotation = member.Rotation,
                     ProfileGeometry = profileGeometry,
                     Material = member.Material,
                     FillColor = fillColor,
