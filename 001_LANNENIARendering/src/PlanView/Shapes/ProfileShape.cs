@@ -35,9 +35,9 @@ namespace LANNENIA.Rendering.PlanView.Shapes
                     return new Rect(Position.X, Position.Y, 0, 0);
 
                 var local = ProfileGeometry.Bounds;
-                // The bounds rotate by +Rotation, but drawing uses -Rotation, so for non-zero
-                // angles the bounds box need not match the drawn outline.
-                var rotatedBounds = new RotateTransform(Rotation).TransformBounds(local);
+                // The bounds rotate by -Rotation, the same angle used for drawing and hit
+                // testing.
+                var rotatedBounds = new RotateTransform(-Rotation).TransformBounds(local);
 
                 return new Rect(
                     Position.X + rotatedBounds.X,
@@ -111,8 +111,8 @@ namespace LANNENIA.Rendering.PlanView.Shapes
             var translatedX = worldPoint.X - Position.X;
             var translatedY = worldPoint.Y - Position.Y;
 
-            // Rotate by inverse of shape rotation
-            var rotationRad = Rotation * Math.PI / 180.0;
+            // Rotate by inverse of shape rotation, which is drawn as RotateTransform(-Rotation)
+            var rotationRad = -Rotation * Math.PI / 180.0;
             var cos = Math.Cos(rotationRad);
             var sin = Math.Sin(rotationRad);
 
