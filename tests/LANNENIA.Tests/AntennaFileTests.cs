@@ -94,6 +94,19 @@ public class AntennaFileTests : IDisposable
         Assert.Equal(Header + "\r\n" + Element, File.ReadAllText(_temp.File("plain.txt")));
     }
 
+    [Fact]
+    public void AccentedText_ComesBackWhole_FromDecryptFileAndTheReader()
+    {
+        var path = Encrypt(_temp.Path, "accent", "CBZ-TÉST, PANEL 90°", Element);
+
+        AntennaFileEncryptor.DecryptFile(path, _temp.File("plain.txt"));
+
+        Assert.Equal("CBZ-TÉST, PANEL 90°\r\n" + Element, File.ReadAllText(_temp.File("plain.txt")));
+        var def = AntennaFileReader.ReadAntennaFile(path, UnitSystem.Imperial);
+        Assert.Equal(("CBZ-TÉST", "PANEL 90°"), (def.AntennaDef, def.AntennaType));
+        Assert.Equal(7, Assert.Single(def.Elements).ElementID);
+    }
+
     [Theory]
     [InlineData(Header)]                      // no element line
     [InlineData("CBZ-TEST\n" + Element)]      // header without a type

@@ -108,15 +108,15 @@ namespace LANNENIA.Rendering.Common
                 return null;
             }
 
-            // Bytes are turned into text as ASCII before the XOR, so any byte above 127 becomes
-            // '?' and will not decrypt to the original character.
+            // Bytes are turned into text as Latin-1 before the XOR, one character per byte, as
+            // AntennaFileEncryptor writes them.
             try
             {
                 // Read raw bytes
                 byte[] rawBytes = File.ReadAllBytes(filePath);
 
                 // Decrypt using XOR cipher
-                string decryptedContent = XOREncryption(Encoding.ASCII.GetString(rawBytes), ENCRYPT_KEY);
+                string decryptedContent = XOREncryption(Encoding.Latin1.GetString(rawBytes), ENCRYPT_KEY);
 
                 // Parse the content
                 return ParseAntennaContent(decryptedContent, units);

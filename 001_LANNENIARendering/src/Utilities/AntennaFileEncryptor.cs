@@ -25,7 +25,7 @@ namespace LANNENIA.Rendering.Utilities
 
             string plainText = File.ReadAllText(inputPath);
             string encrypted = XOREncryption(plainText, ENCRYPT_KEY);
-            File.WriteAllText(outputPath, encrypted, Encoding.ASCII);
+            File.WriteAllText(outputPath, encrypted, Encoding.Latin1);
             Console.WriteLine($"Encrypted file created: {outputPath}");
         }
 
@@ -41,9 +41,9 @@ namespace LANNENIA.Rendering.Utilities
                 throw new FileNotFoundException("Input file not found", inputPath);
             }
 
-            // Read as bytes then convert to ASCII string
+            // Read as bytes then convert to a Latin-1 string, one character per byte
             byte[] encryptedBytes = File.ReadAllBytes(inputPath);
-            string encryptedText = Encoding.ASCII.GetString(encryptedBytes);
+            string encryptedText = Encoding.Latin1.GetString(encryptedBytes);
             
             // Apply XOR decryption (same function works for both)
             string decrypted = XOREncryption(encryptedText, ENCRYPT_KEY);
@@ -92,7 +92,7 @@ namespace LANNENIA.Rendering.Utilities
                 if (isEncrypted)
                 {
                     byte[] encryptedBytes = File.ReadAllBytes(filePath);
-                    string encryptedText = Encoding.ASCII.GetString(encryptedBytes);
+                    string encryptedText = Encoding.Latin1.GetString(encryptedBytes);
                     content = XOREncryption(encryptedText, ENCRYPT_KEY);
                 }
                 else
