@@ -405,10 +405,10 @@ namespace LANNENIA.Rendering.ViewModels
             var rowData = e.RowData;
             if (rowData is Material editedMaterial)
             {
-                // Rows are matched to the host's list by ID, so an ID found there counts as an
-                // edit and an unknown ID counts as an addition. If the ID cell is changed to one
-                // that is not yet known, the row is reported as a new material.
-                var originalMaterial = _originalMaterials.FirstOrDefault(m => m.ID == editedMaterial.ID);
+                // Rows are matched to the host's list by object, so a row found there counts as an
+                // edit and an unknown row counts as an addition. Changing the ID cell keeps the
+                // row matched to its own entry.
+                var originalMaterial = _originalMaterials.FirstOrDefault(m => ReferenceEquals(m, editedMaterial));
 
                 if (originalMaterial == null)
                 {
