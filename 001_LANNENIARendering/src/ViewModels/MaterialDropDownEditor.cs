@@ -26,8 +26,8 @@ namespace LANNENIA.Rendering.ViewModels
         /// </summary>
         private SfMultiColumnDropDownControl? _dropDown;
         /// <summary>
-        /// Holds the list last handed out by the grid item, not a copy, so clearing it in Detach
-        /// empties the grid item's own list too.
+        /// Holds the list last handed out by the grid item, not a copy; Detach drops the reference
+        /// and leaves the grid item's own list intact.
         /// </summary>
         private List<Material> _materials = new List<Material>();
 
@@ -56,6 +56,7 @@ namespace LANNENIA.Rendering.ViewModels
             var binding = new Binding
             {
                 Source = info,
+                Path = new PropertyPath("Value"),
                 Mode = BindingMode.TwoWay,
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             };
@@ -63,8 +64,8 @@ namespace LANNENIA.Rendering.ViewModels
             // The same control can be attached again, so the old binding is cleared first to keep
             // one source at a time.
             BindingOperations.ClearBinding(_dropDown, SfMultiColumnDropDownControl.SelectedValueProperty);
-            // The binding has no Path, so it targets the PropertyItem's default value;
-            // SelectedValue therefore carries the material ID, not the Material object.
+            // The binding targets the PropertyItem's Value; SelectedValue carries the material
+            // ID, not the Material object.
             _dropDown.SetBinding(SfMultiColumnDropDownControl.SelectedValueProperty, binding);
 
             // Set initial tooltip
@@ -83,9 +84,9 @@ namespace LANNENIA.Rendering.ViewModels
                 _dropDown = null;
             }
 
-            // Clear empties the list instance shared with the grid item, not just this editor's
-            // reference.
-            _materials.Clear();
+            // Only this editor's reference is replaced; the list instance shared with the grid
+            // item is left as it is.
+            _materials = new List<Material>();
         }
 
         /// <summary>
@@ -156,6 +157,7 @@ namespace LANNENIA.Rendering.ViewModels
             var dropDown = new SfMultiColumnDropDownControl
             {
                 DisplayMember = "ID",
+                ValueMember = "ID",
                 AllowAutoComplete = true,
                 AllowIncrementalFiltering = true,
                 AllowCaseSensitiveFiltering = false,

@@ -232,8 +232,10 @@ namespace Syncfusion.UI.Xaml.Grid
         public string DisplayMember
         {
             get => _displayMember;
-            set { _displayMember = value; SelectedValuePath = value; TextSearch.SetTextPath(this, value); }
+            set { _displayMember = value; TextSearch.SetTextPath(this, value); }
         }
+
+        public string ValueMember { get => SelectedValuePath; set => SelectedValuePath = value; }
 
         public bool AllowAutoComplete { get => IsEditable; set => IsEditable = value; }
         public bool AllowIncrementalFiltering { get => IsTextSearchEnabled; set => IsTextSearchEnabled = value; }
