@@ -650,6 +650,8 @@ namespace LANNENIA.Rendering.ViewModels
                 _selectedPropertyGridItems.Add(propertyGridItem);
             }
             _currentPropertyGridItemIndex = 0;
+            OnPropertyChanged(nameof(CanNavigatePrevious));
+            OnPropertyChanged(nameof(CanNavigateNext));
             
             SelectedPropertyGridItem = _selectedPropertyGridItems[0];
             
@@ -1799,7 +1801,7 @@ namespace LANNENIA.Rendering.ViewModels
                     sectionColor = LegColor;
 
                     // Add legs
-                    if (ShowTower)
+                    if (ShowTower && ShowLegs)
                         foreach (var leg in panel.Legs)
                         {
                             var model = CreateMemberModel(leg, sectionColor);
@@ -1808,7 +1810,7 @@ namespace LANNENIA.Rendering.ViewModels
                         }
 
                     // Add horizontals
-                    if (ShowTower)
+                    if (ShowTower && ShowHorizontals)
                         foreach (var horiz in panel.Horizontals)
                         {
                             var model = CreateMemberModel(horiz, sectionColor);
@@ -1817,7 +1819,7 @@ namespace LANNENIA.Rendering.ViewModels
                         }
 
                     // Add diagonals
-                    if (ShowTower)
+                    if (ShowTower && ShowDiagonals)
                         foreach (var diag in panel.Diagonals)
                         {
                             var model = CreateMemberModel(diag, sectionColor);
@@ -1826,7 +1828,7 @@ namespace LANNENIA.Rendering.ViewModels
                         }
 
                     // Add sub-members
-                    if (ShowTower)
+                    if (ShowTower && ShowSubMembers)
                         foreach (var subHoriz in panel.SubHorizontals)
                         {
                             var model = CreateMemberModel(subHoriz, sectionColor);
@@ -1834,7 +1836,7 @@ namespace LANNENIA.Rendering.ViewModels
                                 modelGroup.Children.Add(model);
                         }
             
-                    if (ShowTower)
+                    if (ShowTower && ShowSubMembers)
                         foreach (var subDiag in panel.SubDiagonals)
                         {
                             var model = CreateMemberModel(subDiag, sectionColor);
@@ -1842,7 +1844,7 @@ namespace LANNENIA.Rendering.ViewModels
                                 modelGroup.Children.Add(model);
                         }
 
-                    if (ShowTower)
+                    if (ShowTower && ShowInternalBracing)
                         foreach (var internalBracing in panel.InternalBracing)
                         {
                             var model = CreateMemberModel(internalBracing, sectionColor);
@@ -1853,7 +1855,7 @@ namespace LANNENIA.Rendering.ViewModels
             }
 
             // Monopole meshes 
-            if (ShowTower && _monopoleMeshData != null)
+            if (ShowTower && ShowMonopole && _monopoleMeshData != null)
             {
                 foreach (var poleSection in _monopoleMeshData.Sections)
                 {
@@ -2084,6 +2086,13 @@ namespace LANNENIA.Rendering.ViewModels
                             isSelected = true;
                             break;
                         }
+                    }
+                    else if (item is MicrowaveAntennaOffsetPropertyGridItem offsetItem
+                             && _offsetToPolarMap.TryGetValue(offsetItem.GetOriginalObject(), out var polarObj)
+                             && memberData.SourceObject is MicrowaveAntenna offsetMeshAntenna && offsetMeshAntenna == polarObj)
+                    {
+                        isSelected = true;
+                        break;
                     }
                 }
             }
@@ -2862,8 +2871,8 @@ namespace LANNENIA.Rendering.ViewModels
                 : _txLineMeshData.FirstOrDefault(m => m.TxLine == txLine);
         
         /// <summary>
-        /// Returns the first mesh that holds the app or shares its GroupID; ungrouped apps with
-        /// GroupID 0 can match any ungrouped mesh whose GroupID is 0.
+        /// Returns the first mesh that holds the app or shares its nonzero GroupID; ungrouped apps
+        /// with GroupID 0 match only the mesh that holds them.
         /// </summary>
         public DiscreteAppMeshData GetDiscreteAppMeshData(DiscreteApp discreteApp)
         {
@@ -2875,7 +2884,7 @@ namespace LANNENIA.Rendering.ViewModels
                 if (meshData.Members.Any(m => m.SourceObject == discreteApp))
                     return meshData;
                 
-                if (meshData.GroupID == discreteApp.GroupID)
+                if (discreteApp.GroupID != 0 && meshData.GroupID == discreteApp.GroupID)
                     return meshData;
             }
             
@@ -2927,7 +2936,7 @@ namespace LANNENIA.Rendering.ViewModels
                 {
                     if (meshData.Members.Any(m => m.SourceObject == polarApp))
                         return meshData;
-                    if (meshData.GroupID == polarApp.GroupID)
+                    if (polarApp.GroupID != 0 && meshData.GroupID == polarApp.GroupID)
                         return meshData;
                 }
             }
