@@ -158,6 +158,10 @@ namespace LANNENIA.DataAccess.Binary
                 if (result < 0)
                     throw new InvalidOperationException("Failed to read LOD file");
 
+                result = LodRWNative.ReadLod();
+                if (result < 0)
+                    throw new InvalidOperationException($"Failed to read LOD data. Error code: {result}");
+
                 // Read header info
                 short standard = 0, towerType = 0;
                 LodRWNative.ReadStdTT(ref standard, ref towerType);
