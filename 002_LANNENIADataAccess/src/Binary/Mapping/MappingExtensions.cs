@@ -148,8 +148,8 @@ public static class MappingExtensions
     /// </summary>
     public static NativeMastGeometry ToNativeStruct(this PanelGeometry panel)
     {
-        // The panel type is written as the first character of its enum name, so PanelType.X writes
-        // "X" and PanelType.D writes "D". The pltype field is always written empty.
+        // ptype holds one character, the first of the enum name, so PanelType.X writes "X"; pltype
+        // holds the whole name, so PanelType.XS writes "XS" there and reloads as XS.
         return new NativeMastGeometry
         {
             botelev = panel.ElevationBottom,
@@ -160,7 +160,7 @@ public static class MappingExtensions
             nleg = panel.NumberLegs,
             sub = panel.SubDivide,
             ptype = panel.Type.ToString().Substring(0, 1),
-            pltype = "",
+            pltype = panel.Type.ToString(),
             comment = new Comment
             {
                 Text = panel.CommentText ?? "",
