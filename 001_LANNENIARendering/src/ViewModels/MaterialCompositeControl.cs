@@ -558,35 +558,35 @@ namespace LANNENIA.Rendering.ViewModels
             var thickness = material.FlangeThickness == 0 ? material.WebThickness : material.FlangeThickness;
             // A count is only prefixed when above one, so 3 elements of type code X show "3 X |
             // ..." and a single element shows just "X | ...".
-            string noehidden = material.NumberOfElements > 1 ? $"{material.NumberOfElements} " : "";
+            string elementCountPrefix = material.NumberOfElements > 1 ? $"{material.NumberOfElements} " : "";
             // The short summary is always width x height x thickness whatever the type; the
             // type-specific form is given only by the tooltip.
-            return $"{noehidden}{material.MaterialTypeCode} | {material.Width} x {material.Height} x {thickness}";
+            return $"{elementCountPrefix}{material.MaterialTypeCode} | {material.Width} x {material.Height} x {thickness}";
         }
 
 
         private string GetFullMaterialDescription(Material material)
         {
             var thickness = material.FlangeThickness == 0 ? material.WebThickness : material.FlangeThickness;
-            string noehidden = material.NumberOfElements > 1 ? $"{material.NumberOfElements} " : "";
+            string elementCountPrefix = material.NumberOfElements > 1 ? $"{material.NumberOfElements} " : "";
 
             switch (material.MaterialType)
             {
                 case MaterialType.Bar:
                     // A bar with height 0 falls back to its width, so height 0 and width 20 give
                     // "X 20".
-                    return $"{noehidden}{material.MaterialTypeCode} {(material.Height == 0 ? material.Width : material.Height)}";
+                    return $"{elementCountPrefix}{material.MaterialTypeCode} {(material.Height == 0 ? material.Width : material.Height)}";
                 case MaterialType.Plate:
-                    return $"{noehidden}{material.MaterialTypeCode} {material.Height}x{material.Width}x{thickness}";
+                    return $"{elementCountPrefix}{material.MaterialTypeCode} {material.Height}x{material.Width}x{thickness}";
                 case MaterialType.WideFlange:
-                    return $"{noehidden}{material.MaterialTypeCode} {material.Height}x{material.Width}x{material.WebThickness}x{material.FlangeThickness}";
+                    return $"{elementCountPrefix}{material.MaterialTypeCode} {material.Height}x{material.Width}x{material.WebThickness}x{material.FlangeThickness}";
                 case MaterialType.Pipe:
                     // A pipe with width 0 shows the thickness in that place instead.
-                    return $"{noehidden}{material.MaterialTypeCode} {material.Height}x{(material.Width == 0 ? thickness : material.Width)}";
+                    return $"{elementCountPrefix}{material.MaterialTypeCode} {material.Height}x{(material.Width == 0 ? thickness : material.Width)}";
                 default:
                     // Types without a size format show the ID so the tooltip is never just the
                     // type code.
-                    return $"{noehidden}{material.MaterialTypeCode} ID:{material.ID}";
+                    return $"{elementCountPrefix}{material.MaterialTypeCode} ID:{material.ID}";
             }
         }
 
