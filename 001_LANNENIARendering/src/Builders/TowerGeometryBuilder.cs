@@ -137,8 +137,8 @@ namespace LANNENIA.Rendering.Builders
                 var bracing = BuildBracing(panelGeom.Type, panelGeom.NumberLegs, elevBottom, elevTop, fwBottom, fwTop, i, panelGeom.SubDivide, materialD, materialSD, materialSH, materialL);
                 bracing.Diagonals.ForEach(diag => diag.SourceObject = panelGeom);
                 bracing.Diagonals.ForEach(diag => diag.SourceSubObject = mastMaterialL);
-                bracing.SubHorizontals.ForEach(sunhor => sunhor.SourceObject = panelGeom);
-                bracing.SubHorizontals.ForEach(sunhor => sunhor.SourceSubObject = mastMaterialL);
+                bracing.SubHorizontals.ForEach(subhor => subhor.SourceObject = panelGeom);
+                bracing.SubHorizontals.ForEach(subhor => subhor.SourceSubObject = mastMaterialL);
                 bracing.SubDiagonals.ForEach(subdiag => subdiag.SourceObject = panelGeom);
                 panelMesh.Diagonals.AddRange(bracing.Diagonals);
                 panelMesh.SubDiagonals.AddRange(bracing.SubDiagonals);
