@@ -178,7 +178,7 @@ namespace LANNENIA.Rendering.ViewModels
         [Category("5 - Material")]
         [DisplayName("Material")]
         [Description("Material properties")]
-        public int DisctereAppMaterialID
+        public int DiscreteAppMaterialID
         {
             // The model stores the material ID as text. Text that does not parse, such as empty or
             // "A1", reads as 0, so 0 cannot be told apart from unparsable text.
@@ -198,7 +198,7 @@ namespace LANNENIA.Rendering.ViewModels
                     // Only the ID text is written; unlike the panel and ladder items, no material
                     // object is resolved from the list.
                     _discreteApp.MaterialIDString = newIDString;
-                    OnPropertyChanged("DisctereAppMaterialID");
+                    OnPropertyChanged("DiscreteAppMaterialID");
                 }
             }
         }

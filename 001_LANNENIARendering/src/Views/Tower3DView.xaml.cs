@@ -144,7 +144,7 @@ namespace LANNENIA.Rendering.Views
             string[] materialEditableFields = {
         "MaterialLegsID", "MaterialDiagonalID", "MaterialHorizontalID",
         "MaterialRailID", "MaterialRungID", "MaterialSafetyRailID",
-        "DisctereAppMaterialID", "FlangeMaterialType", "GussetMaterialType",
+        "DiscreteAppMaterialID", "FlangeMaterialType", "GussetMaterialType",
         "PoleMaterialID", "OutrigLowerMaterialID", "OutrigUpperMaterialID"
     };
 
