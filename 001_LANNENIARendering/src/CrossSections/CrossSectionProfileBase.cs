@@ -134,7 +134,7 @@ namespace LANNENIA.Rendering.CrossSections
         /// <param name="endPoint">Ending point of the extrusion (in meters).</param>
         /// <param name="rotationDegrees">Rotation about start→end axis in degrees.</param>
         /// <returns>MeshGeometry3D containing the extruded solid.</returns>
-        public virtual WpfMesh3D CreateExtrudedMesh1(WpfPoint3D startPoint, WpfPoint3D endPoint, double rotationDegrees = 0)
+        public virtual WpfMesh3D CreateTubeExtrudedMesh(WpfPoint3D startPoint, WpfPoint3D endPoint, double rotationDegrees = 0)
         {
             // The builder is created without normal generation, so the resulting mesh only has
             // normals if AddTube or AddPolygon emit them.
