@@ -16,7 +16,8 @@ public class OffsetPolarTests
     [InlineData(3, 30f, Lattice)]
     [InlineData(4, 0f, Lattice)]
     [InlineData(4, 30f, Lattice)]
-    [InlineData(4, 0f, Round)] // round towers only at orientation 0: otherwise the azimuth comes back less the orientation
+    [InlineData(4, 0f, Round)]
+    [InlineData(4, 30f, Round)]
     public void PolarToOffsetToPolar_GivesThePointBack(int legs, float orientation, int towerType)
     {
         const float faceWidth = 10;

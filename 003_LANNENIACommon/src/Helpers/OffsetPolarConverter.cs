@@ -53,8 +53,10 @@ namespace LANNENIA.Common.Helpers
                 float r = faceWidth / 2.0f + faceOffset;
                 // Here the face offset angle is scaled by 360 / (pi * faceWidth), so it is read as
                 // an arc length along the circumference. With faceWidth 10 and an arc of 15.708,
-                // the result is 180 degrees.
-                float azimuth = (float)((faceOffsetAngle * 360.0 / (faceWidth * Math.PI)));
+                // the result is 180 degrees. The tower orientation is added back, as in the other paths.
+                float azimuth = (float)((faceOffsetAngle * 360.0 / (faceWidth * Math.PI))) + towerOrientation;
+                if (azimuth > 360)
+                    azimuth -= 360;
                 return new PolarCoordinate(r, azimuth);
             }
 
