@@ -57,8 +57,8 @@ namespace LANNENIA.Rendering.CrossSections.Profiles
             if (NumberOfElements > 1)
             {
                 // Each arm starts one thickness away from the Y axis, leaving a gap of 2·thk
-                // between the backs. The outline is a single polyline, so the extruder treats both
-                // arms and the joining segments as one loop.
+                // between the backs. The outline is a single polyline: both arms run
+                // counter-clockwise, like the single angle, and are joined along the bottom edge.
                 double segLen = thk;
                 return new[]
                 {
@@ -73,11 +73,11 @@ namespace LANNENIA.Rendering.CrossSections.Profiles
 
                     // Right arm (+X direction)
                     new Point2D(segLen, -vLeg/2),
-                    new Point2D(segLen,  vLeg/2),
-                    new Point2D(segLen+hLeg, vLeg/2),
-                    new Point2D(segLen+hLeg, vLeg/2-thk),
-                    new Point2D(segLen+thk, vLeg/2-thk),
                     new Point2D(segLen+thk, -vLeg/2),
+                    new Point2D(segLen+thk, vLeg/2-thk),
+                    new Point2D(segLen+hLeg, vLeg/2-thk),
+                    new Point2D(segLen+hLeg, vLeg/2),
+                    new Point2D(segLen,  vLeg/2),
                     new Point2D(segLen, -vLeg/2),
 
                     new Point2D(-segLen, -vLeg/2) // Close left arm
