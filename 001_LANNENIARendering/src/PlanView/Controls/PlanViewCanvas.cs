@@ -180,8 +180,8 @@ namespace LANNENIA.Rendering.PlanView.Controls
 
         /// <summary>
         /// Composite shapes are assembled here from their children, with the composite's highlight
-        /// pushed down: CompositeShape only propagates it through its own typed setter and reuses
-        /// the children's cached visuals, which may still sit in an earlier canvas.
+        /// pushed down, because CompositeShape's own visual reuses the children's cached visuals,
+        /// which may still sit in an earlier canvas.
         /// </summary>
         private static UIElement BuildVisual(IPlanViewShape shape, bool ghost)
         {

@@ -73,11 +73,10 @@ namespace LANNENIA.Rendering.PlanView.Shapes
         }
 
         /// <summary>
-        /// These members hide the base members with 'new' rather than overriding them. Propagation
-        /// happens only when the property is set through a CompositeShape reference. Setting it
-        /// through PlanViewShapeBase or IPlanViewShape changes only this shape.
+        /// These members override the base members, so setting them through any reference,
+        /// including IPlanViewShape and a parent composite, also sets every child.
         /// </summary>
-        public new Color FillColor
+        public override Color FillColor
         {
             get => base.FillColor;
             set
@@ -91,7 +90,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
             }
         }
 
-        public new Color StrokeColor
+        public override Color StrokeColor
         {
             get => base.StrokeColor;
             set
@@ -104,7 +103,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
             }
         }
 
-        public new double StrokeThickness
+        public override double StrokeThickness
         {
             get => base.StrokeThickness;
             set
@@ -117,7 +116,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
             }
         }
 
-        public new bool IsHighlighted
+        public override bool IsHighlighted
         {
             get => base.IsHighlighted;
             set
@@ -130,7 +129,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
             }
         }
 
-        public new object? SourceObject
+        public override object? SourceObject
         {
             get => base.SourceObject;
             set

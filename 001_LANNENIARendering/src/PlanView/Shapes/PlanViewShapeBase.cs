@@ -9,7 +9,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
     /// </summary>
     public abstract class PlanViewShapeBase : IPlanViewShape
     {
-        public Color FillColor
+        public virtual Color FillColor
         {
             get => _fillColor;
             set
@@ -23,7 +23,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
             }
         }
 
-        public Color StrokeColor
+        public virtual Color StrokeColor
         {
             get => _strokeColor;
             set
@@ -36,7 +36,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
             }
         }
 
-        public double StrokeThickness
+        public virtual double StrokeThickness
         {
             get => _strokeThickness;
             set
@@ -49,7 +49,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
             }
         }
 
-        public bool IsHighlighted
+        public virtual bool IsHighlighted
         {
             get => _isHighlighted;
             set
@@ -65,7 +65,7 @@ namespace LANNENIA.Rendering.PlanView.Shapes
         /// <summary>
         /// The source object does not mark the shape dirty, because it does not affect the visual.
         /// </summary>
-        public object? SourceObject { get; set; }
+        public virtual object? SourceObject { get; set; }
         protected UIElement? _visual;
 
         protected bool _isDirty = true;
